@@ -1,0 +1,18 @@
+using UnityEngine;
+using Code.SpecialSkill;
+using Code.Gun;
+using Code.Gun.Bullet;
+using Assets.Code.Core;
+using Logger=MT.Logger;
+using Code.Core;
+
+namespace Assets.Code.Gun.SpecialSkill
+{
+    class SkillNothing : SpecialSkillBase
+    {
+        public override EventResult CheckEvent(GlobalEvent e, GlobalEventArgs args)
+        {
+            return EventResult.NotConcern;
+        }
+    }
+}

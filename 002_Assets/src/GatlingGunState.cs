@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum GatlingGunState
+{
+    Idle,
+    BeginRotate,
+    BeginEndRotate
+}

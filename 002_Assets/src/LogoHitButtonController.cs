@@ -1,0 +1,10 @@
+using Assets.Code.Core;
+
+public class LogoHitButtonController : HitButtonController
+{
+    public override void HandleHitEvent()
+    {
+        HitButtonController.SetCanHit(true);
+        GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs { Arg0 = 1 });
+    }
+}

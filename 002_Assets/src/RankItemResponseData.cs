@@ -1,0 +1,8 @@
+using Newtonsoft.Json;
+
+
+public class RankItemResponseData
+{
+    public int startPos;
+    public string Data;
+}

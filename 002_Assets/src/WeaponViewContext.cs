@@ -1,0 +1,4 @@
+public class WeaponViewContext
+{
+    public int TargetId;
+}
