@@ -3,7 +3,6 @@ using Assets.Code.Utils;
 using Assets.Code.Views.Battle;
 using Assets.Code.Views.FloatingWindow;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Logger;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,7 +19,7 @@ public class DoubleCoinController : MonoBehaviour
     void Start()
     {
         ExtraCoin = GameController.Instance.GetExtraEarnedCoin();
-        Logger.Logger.Log("awake in double coin:" + UIController.MyExtraVideoState);
+        Logger.Log("awake in double coin:" + UIController.MyExtraVideoState);
         _origImage = AdsButtonImage.sprite;
         InvokeRepeating("CheckAdsButtonStatus", 0, 0.5f);
         NumberController.UpdateBy((int)ExtraCoin);

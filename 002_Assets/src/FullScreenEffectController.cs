@@ -10,7 +10,6 @@ using DigitalOpus.MB;
 using Stateless;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = Assets.Code.Core.Logger;
 
 public class FullScreenEffectController : MonoBehaviour
 {

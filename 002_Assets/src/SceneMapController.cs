@@ -16,7 +16,6 @@ using Code.Enemy;
 using DragonBonesForUnity;
 using Elements;
 using DG.Tweening;
-using Logger = Code.Logger;
 
 public class SceneMapController : MonoBehaviour
 {

@@ -14,7 +14,6 @@ using Code.Enemy;
 using DragonBonesForUnity;
 using Elements;
 using DG.Tweening;
-using Logger = Code.Logger;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

@@ -27,6 +27,11 @@ namespace UnityEngine
         /// <summary>Resets the engine and loads the first scene (from dataPath/Scenes/NAME.json).</summary>
         public static void Boot(string dataPath, string persistentDataPath, string firstScene, int screenWidth = 1280, int screenHeight = 720)
         {
+            foreach (var scripts in new[] { "Assembly-CSharp", "Plugins" })
+            {
+                try { Assembly.Load(scripts); }
+                catch (System.IO.IOException) { }
+            }
             Invokes.Clear();
             PendingDestroy.Clear();
             SceneManager.Reset();

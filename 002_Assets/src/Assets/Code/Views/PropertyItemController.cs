@@ -11,7 +11,6 @@ using Code.Enemy;
 using DragonBonesForUnity;
 using Elements;
 using DG.Tweening;
-using Logger = Code.Logger;
 using UnityEngine.UI;
 using UnityEngine;
 namespace Assets.Code.Views

@@ -15,7 +15,7 @@ namespace Assets.Code.Gun.SpecialSkill
         {
             if (e != GlobalEvent.GameStateFuriousEvent)
                 return EventResult.NotConcern;
-            MT.Logger.LogFormat("furious state change: {0}", args.Arg0);
+            Logger.LogFormat("furious state change: {0}", args.Arg0);
             bool isEnable = args.Arg0 != 0;
             SkillManager.ExtraScorePercent = isEnable ? ExtraScorePercent : 0;
             if (GameController.Instance.MyGameViewer)

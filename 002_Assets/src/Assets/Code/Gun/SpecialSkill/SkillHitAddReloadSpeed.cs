@@ -3,7 +3,6 @@ using Assets.Code.Models;
 using Code.Gun;
 using Code.Gun.Bullet;
 using Code.SpecialSkill;
-using Logger = MT.Logger;
 
 namespace Assets.Code.Gun.SpecialSkill
 {

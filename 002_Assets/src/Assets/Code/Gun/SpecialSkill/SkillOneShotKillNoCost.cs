@@ -3,7 +3,6 @@ using Code.SpecialSkill;
 using Code.Gun;
 using Code.Gun.Bullet;
 using Assets.Code.Core;
-using Logger=MT.Logger;
 
 using Code.Core;
 using Code.Settings;

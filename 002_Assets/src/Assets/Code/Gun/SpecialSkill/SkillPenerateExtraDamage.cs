@@ -4,7 +4,6 @@ using Code.Gun;
 using Code.Gun.Bullet;
 using Assets.Code.Core;
 
-using Logger=MT.Logger;
 using Code.Core;
 
 namespace Assets.Code.Gun.SpecialSkill

@@ -9,7 +9,6 @@ using Code.Core;
 using Code.Core.Effect;
 
 
-using Logger=MT.Logger;
 
 namespace Assets.Code.Gun.SpecialSkill
 {

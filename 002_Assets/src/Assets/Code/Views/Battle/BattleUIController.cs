@@ -11,7 +11,6 @@ using Assets.Code.Views.FloatingWindow;
 using Code.Settings;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
-using Logger;
 using Umeng;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -142,7 +141,7 @@ namespace Assets.Code.Views.Battle
                 }
             }
 
-            Logger.Logger.LogFormat("last win coin={0}", GameController.Instance.MyGameViewer.MyGameModel.PlayerModel.EarnedCoin);
+            Logger.LogFormat("last win coin={0}", GameController.Instance.MyGameViewer.MyGameModel.PlayerModel.EarnedCoin);
         }
 
         private void ShowGameOver(BattleUIType type, bool needCheckVideo)
@@ -419,7 +418,7 @@ namespace Assets.Code.Views.Battle
             }
             else if (sourceType == RewardSourceType.ExtraReward)
             {
-                Logger.Logger.LogFormat("Reward video watched{0}, needExtraCoin{1}, state{2}", _watched, _needExtraCoin, state);
+                Logger.LogFormat("Reward video watched{0}, needExtraCoin{1}, state{2}", _watched, _needExtraCoin, state);
                 if (state == RewardVideoState.AdRewarded)
                 {
                     _watched = true;
@@ -610,7 +609,7 @@ namespace Assets.Code.Views.Battle
 
             if (_extraCoinButton == null)
             {
-                Logger.Logger.Log("Extra button is null");
+                Logger.Log("Extra button is null");
             }
             
             if (AdsManager.Instance.IsRewardLoaded(AdsManager.DoubleCoinId))
@@ -651,7 +650,7 @@ namespace Assets.Code.Views.Battle
         {
             if (_removeAds) return;
 
-            Logger.Logger.Log("Battle UI Check video state");
+            Logger.Log("Battle UI Check video state");
             MyExtraVideoState = AdsManager.Instance.MyRewadVideoState;
 
             if (_needPlayVideo)

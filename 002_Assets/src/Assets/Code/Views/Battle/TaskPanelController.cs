@@ -7,7 +7,6 @@ using Assets.Code.Models;
 using Assets.Code.Models.Task;
 using Code.Settings;
 using SmartLocalization;
-using Logger = Assets.Code.Core.Logger;
 
 namespace Assets.Code.Views.Battle
 {

@@ -26,7 +26,7 @@ namespace Assets.Code.Views.PlayerSkill
         public void OnOk()
         {
             Logger.EnableLog = true;
-            Logger.Level = Logger.LogLevel.Log;
+            Logger.Level = Logger.LogLevel.Debug;
             var toggles = IconToggleGroup.ActiveToggles().ToArray();
             Logger.LogFormat("all active toggle count: {0}", toggles.Length);
             var id = -1;

@@ -1,0 +1,125 @@
+// The start of the game: the host's part only. It boots the engine stand-in on the game's data, loads the first
+// scene, runs frames at a fixed step and passes typed input to the engine; it holds no game logic and no layout.
+//   frames N      run N frames (1/30 s each)
+//   touch X Y     a finger on the screen at X Y (pixels, origin bottom left); release   the finger leaves
+//   tap PATH      touch where the object at PATH shows on screen, release next frame
+//   click PATH    press the UI Button or Toggle at PATH
+//   key NAME      press a key (Escape is the back key)
+//   show          print the active objects with their texts
+//   quit
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    private const float Step = 1f / 30f;
+
+    public static void Main(string[] args)
+    {
+        var root = AppContext.BaseDirectory;
+        while (root != null && !Directory.Exists(Path.Combine(root, "002_Assets"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+        if (root == null) throw new DirectoryNotFoundException("002_Assets not found above " + AppContext.BaseDirectory);
+        var persistent = args.Length > 0 ? args[0] : Path.Combine(root, ".persist");
+        Engine.Boot(Path.Combine(root, "002_Assets"), persistent, "SplashWindow");
+        Engine.Frame(Step);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            var rest = line.Trim().Substring(words[0].Length).Trim();
+            try
+            {
+                switch (words[0])
+                {
+                    case "frames":
+                        for (var i = 0; i < int.Parse(words[1]); i++) Engine.Frame(Step);
+                        break;
+                    case "touch":
+                        Input.HostTouch(float.Parse(words[1]), float.Parse(words[2]));
+                        Engine.Frame(Step);
+                        break;
+                    case "release":
+                        Input.HostRelease();
+                        Engine.Frame(Step);
+                        break;
+                    case "tap":
+                        var target = Find(rest);
+                        var screen = Camera.main.WorldToScreenPoint(target.transform.position);
+                        Input.HostTouch(screen.x, screen.y);
+                        Engine.Frame(Step);
+                        Input.HostRelease();
+                        Engine.Frame(Step);
+                        break;
+                    case "click":
+                        Click(Find(rest));
+                        Engine.Frame(Step);
+                        break;
+                    case "key":
+                        Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                        Engine.Frame(Step);
+                        break;
+                    case "show":
+                        Show();
+                        break;
+                    case "quit":
+                        return;
+                    default:
+                        Console.WriteLine("? frames N | touch X Y | release | tap PATH | click PATH | key NAME | show | quit");
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("! " + e.Message);
+            }
+        }
+    }
+
+    private static GameObject[] Roots()
+    {
+        return Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects()).ToArray();
+    }
+
+    private static GameObject Find(string path)
+    {
+        var parts = path.Split(new[] { '/' }, 2);
+        foreach (var r in Roots().Where(r => r.name == parts[0]))
+        {
+            var t = parts.Length == 1 ? r.transform : r.transform.Find(parts[1]);
+            if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+        }
+        throw new ArgumentException("no active object at " + path);
+    }
+
+    private static void Click(GameObject go)
+    {
+        var button = go.GetComponent<Button>();
+        var toggle = go.GetComponent<Toggle>();
+        if (button != null && button.IsInteractable()) button.onClick.Invoke();
+        else if (toggle != null && toggle.IsInteractable()) toggle.isOn = !toggle.isOn;
+        else throw new ArgumentException(go.name + " is not an interactable Button or Toggle");
+    }
+
+    private static void Show()
+    {
+        foreach (var r in Roots()) Show(r.transform, 0);
+    }
+
+    private static void Show(Transform t, int depth)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        var line = new string(' ', depth * 2) + t.name;
+        var text = t.GetComponent<Text>();
+        if (text != null && text.enabled) line += " \"" + text.text + "\"";
+        var toggle = t.GetComponent<Toggle>();
+        if (toggle != null) line += toggle.isOn ? " [on]" : " [off]";
+        if (t.GetComponent<Button>() != null) line += " [button]";
+        Console.WriteLine(line);
+        foreach (Transform child in t) Show(child, depth + 1);
+    }
+}
