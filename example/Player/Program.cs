@@ -100,9 +100,10 @@ public static class Program
     {
         var button = go.GetComponent<Button>();
         var toggle = go.GetComponent<Toggle>();
-        if (button != null && button.IsInteractable()) button.onClick.Invoke();
-        else if (toggle != null && toggle.IsInteractable()) toggle.isOn = !toggle.isOn;
-        else throw new ArgumentException(go.name + " is not an interactable Button or Toggle");
+        if (!(button != null && button.HostClick() || toggle != null && toggle.HostClick()))
+        {
+            throw new ArgumentException(go.name + " is not an interactable Button or Toggle");
+        }
     }
 
     private static void Show()

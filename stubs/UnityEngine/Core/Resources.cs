@@ -1,6 +1,6 @@
 // Unity engine stand-in: Resources.Load reads the game's data under Application.dataPath/Resources:
 // prefabs as PATH.json (see Serialization.cs), text assets as PATH.txt/.json/.csv/.bytes. Art that is not there
-// (sprites, clips, textures, materials) loads as a blank placeholder named after its path.
+// (sprites, clips, textures, materials, icon prefabs holding an Image) loads as a blank placeholder named after its path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +60,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var file = FullPath(path) + ".json";
-                if (!File.Exists(file)) return null;
+                if (!File.Exists(file)) return typeof(UI.Graphic).IsAssignableFrom(type) ? ArtPlaceholder(path, type) : null;
                 var asset = Serialization.ReadFile(file)[0];
                 return type == typeof(GameObject) ? (Object)asset : asset.GetComponent(type);
             }
@@ -75,6 +75,20 @@ namespace UnityEngine
             {
                 placeholder = (Object)Activator.CreateInstance(type, true);
                 placeholder.name = path;
+                Placeholders[key] = placeholder;
+            }
+            return placeholder;
+        }
+
+        /// <summary>A missing icon prefab (an Image or other graphic): a blank object holding that graphic.</summary>
+        private static Object ArtPlaceholder(string path, Type type)
+        {
+            Object placeholder;
+            var key = type.FullName + ":" + path;
+            if (!Placeholders.TryGetValue(key, out placeholder))
+            {
+                var go = new GameObject(path, true, true);
+                placeholder = go.AddComponent(type);
                 Placeholders[key] = placeholder;
             }
             return placeholder;

@@ -71,6 +71,7 @@ namespace UnityEngine
             {
                 var type = FindType((string)c["type"]);
                 var component = type == typeof(Transform) || type == typeof(RectTransform) ? t : go.GetComponent(type) ?? go.AddComponent(type);
+                SetDefaults(component);
                 links.Add(roots => Assign(component, c, roots));
             }
             foreach (var child in (data["children"] as JArray ?? new JArray()).Cast<JObject>())
@@ -78,6 +79,18 @@ namespace UnityEngine
                 Build(child, t, links);
             }
             return go;
+        }
+
+        /// <summary>As Unity's serializer does, a serialized string, list, array or serializable object is never null.</summary>
+        private static void SetDefaults(object target)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null || f.FieldType.IsValueType || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                if (f.FieldType == typeof(string)) f.SetValue(target, "");
+                else if (f.FieldType.IsArray) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (f.FieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(target, Activator.CreateInstance(f.FieldType));
+            }
         }
 
         private static void Assign(object target, JObject values, List<GameObject> roots)
