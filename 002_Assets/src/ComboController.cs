@@ -2,7 +2,6 @@ using Assets.Code.Models;
 using Code.Views.Emotion;
 using Code.Settings;
 using DG.Tweening;
-using DG.Tweening.Core;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ using Code.Settings;
 using Code.TemplateData;
 using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;
-using DigitalOpus.MB;
 using Stateless;
 using UnityEngine;
 using UnityEngine.UI;

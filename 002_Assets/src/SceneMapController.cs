@@ -9,12 +9,9 @@ using Assets.Code.Utils;
 using Code.Settings;
 using Code.TemplateData;
 using SmartLocalization;
-using EnergyBarToolkit;
 using Code.Settings.Product;
 using Code.Settings.PlayerData;
 using Code.Enemy;
-using DragonBonesForUnity;
-using Elements;
 using DG.Tweening;
 
 public class SceneMapController : MonoBehaviour

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityStandardAssets.CinematicEffects;
 using UnityEngine.UI;
 using Assets.Code.Utils.Android;
 using Assets.Code.Utils;

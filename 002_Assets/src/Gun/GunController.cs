@@ -19,7 +19,6 @@ using Code.Settings;
 using Code.TemplateData;
 using Code.Views.Emotion;
 using Code.Views.Ingame;
-using Coffee.UIExtensions;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;

@@ -10,6 +10,7 @@ namespace UnityEngine.UI
         {
         }
 
+        public RectTransform content;
         private Vector2 _normalizedPosition = new Vector2(0f, 1f);
         private ScrollRectEvent _onValueChanged = new ScrollRectEvent();
 

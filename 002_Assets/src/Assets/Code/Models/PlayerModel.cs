@@ -6,12 +6,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using Code.Settings;
 using Code.TemplateData;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Core.Enums;
-using DG.Tweening.Plugins;
-using DG.Tweening.Plugins.Core;
-using DG.Tweening.Plugins.Options;
-using GameLib.Utils;
 using UnityEngine;
 
 namespace Assets.Code.Models

@@ -13,7 +13,6 @@ namespace Code.Gun.Bullet
 
 	using CodeStage.AntiCheat.ObscuredTypes;
 
-	using Pathfinding.Util;
 
 	public class ItemAsBullet : MonoBehaviour
 	{

@@ -13,7 +13,6 @@ using Code.Settings;
 using Code.Settings.PlayerData;
 using Code.TemplateData;
 using Code.Views.Emotion;
-using Com.Game;
 using Com.LuisPedroFonseca.ProCamera2D;
 using SmartLocalization;
 using UnityEngine;
