@@ -1,5 +1,6 @@
 using Code.Settings;
 using UnityEngine;
+using PlayerData = Code.Settings.PlayerData;
 
 public class DailyRewardChecker : MonoBehaviour
 {

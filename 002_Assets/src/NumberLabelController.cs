@@ -3,6 +3,7 @@ using Code.Settings;
 using Code.TemplateData;
 using UnityEngine;
 using UnityEngine.UI;
+using PlayerData = Code.Settings.PlayerData;
 
 public class NumberLabelController : MonoBehaviour
 {

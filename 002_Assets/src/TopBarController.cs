@@ -9,6 +9,7 @@ using Code.Settings;
 using UnityEngine;
 using UnityEngine.UI;
 using PlayerPrefs = UnityEngine.PlayerPrefs;
+using PlayerData = Code.Settings.PlayerData;
 
 public class TopBarController : MonoBehaviour
 {

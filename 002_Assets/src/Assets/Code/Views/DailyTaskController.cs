@@ -7,6 +7,7 @@ using Assets.Code.Views;
 using Assets.Code.Views.Common;
 using Assets.Code.Models;
 using Assets.Code.Models.Task;
+using PlayerData = Code.Settings.PlayerData;
 
 public class DailyTaskController : MonoBehaviour
 {

@@ -214,7 +214,7 @@ namespace Assets.Code.Views.BattleMode3
                 });
                 GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs()
                 {
-                    Arg0 = (int)SpecialAchieveTemplateData.SpecialAchieveType.Perfect
+                    Arg0 = (int)Assets.Code.Models.Task.SpecialTaskConditionType.Perfect
                 });
                 FinishTitleText.text = LanguageManager.Instance.GetTextValue("FinishTitle_Perfect");
                 _awardList = level.CurrentWaveData.PerfectAward;

@@ -1,0 +1,9 @@
+namespace Assets.Code.Models
+{
+    public enum RefreshDateType
+    {
+        DailyTaskDateType = 1,
+    }
+
+    public delegate void RefreshDateEventHandler();
+}
