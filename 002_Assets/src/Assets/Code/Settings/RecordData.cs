@@ -334,7 +334,7 @@ namespace Assets.Code.Settings
             return fullname;
         }
 
-        public string GetUid(string fullname)
+        public string GetUid(string fullname = null)
         {
             if (string.IsNullOrEmpty(fullname))
             {

@@ -114,7 +114,7 @@ namespace Assets.Code.Views.Shope
             WindowManager.Instance.CloseWindow("Waiting", null);
             _asyncManager.RegisterAction(() =>
             {
-                if (state == IAPState.Succeed)
+                if (state == IAPState.Success)
                 {
                     var data = TemplateDataManager.ShopDataManager.Get(productId);
                     if (data.Type == ShopDataType.Nonconsumable)

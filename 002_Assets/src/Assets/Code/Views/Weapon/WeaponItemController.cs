@@ -430,7 +430,7 @@ public class WeaponItemController : MonoBehaviour {
 
                 GameSettings.Instance.PlayerSaveData.MyStoreManager.OnPurchaseStateChanged -= OnCashCallback;
 
-                if (state == IAPState.Purchased) {
+                if (state == IAPState.Success) {
                     SoundManager.Instance.PlaySingleSfxOneShot(SoundType.PurchaseSound);
                     GameSettings.Instance.PlayerSaveData.ProductData.UnlockItem(Context.ItemId, false);
                     Status = WeaponStatus.NotUsed;
