@@ -14,6 +14,7 @@ namespace SmartLocalization
         private const string DefaultLanguage = "en";
         private static LanguageManager _instance;
         private Dictionary<string, string> _texts = new Dictionary<string, string>();
+        private SmartCultureInfo _culture;
 
         public event ChangeLanguageEventHandler OnChangeLanguage;
 
@@ -36,6 +37,12 @@ namespace SmartLocalization
         {
             if (_instance == null) _instance = this;
             Load(DefaultLanguage);
+        }
+
+        /// <summary>The language whose texts are loaded.</summary>
+        public SmartCultureInfo CurrentlyLoadedCulture
+        {
+            get { return _culture; }
         }
 
         public void ChangeLanguage(string languageCode)
@@ -65,6 +72,7 @@ namespace SmartLocalization
                 code = DefaultLanguage;
                 path = FilePath(code);
             }
+            _culture = new SmartCultureInfo(code);
             if (!File.Exists(path))
             {
                 Debug.LogError("LanguageManager: language file not found: " + path);
@@ -74,6 +82,16 @@ namespace SmartLocalization
             {
                 _texts = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) ?? new Dictionary<string, string>();
             }
+        }
+    }
+
+    public class SmartCultureInfo
+    {
+        public string languageCode;
+
+        public SmartCultureInfo(string languageCode)
+        {
+            this.languageCode = languageCode;
         }
     }
 }

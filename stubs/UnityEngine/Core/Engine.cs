@@ -239,7 +239,7 @@ namespace UnityEngine
                     foreach (var c in o.AllComponents.ToList()) DestroyComponent(c, o.IsLive);
                     o.Destroyed = true;
                 }
-                if (go.transform.parent != null) go.transform.parent.Children.Remove(go.transform);
+                if (go.transform.parent != null) go.transform.parent.Children.RemoveAll(t => ReferenceEquals(t, go.transform));
                 foreach (var o in tree) o.MoveToScene(null);
                 return;
             }

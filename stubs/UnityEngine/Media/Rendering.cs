@@ -91,6 +91,13 @@ namespace UnityEngine
         }
     }
 
+    public class Font : Object
+    {
+        internal Font()
+        {
+        }
+    }
+
     public class MeshFilter : Component
     {
         private Mesh _sharedMesh;

@@ -16,6 +16,7 @@ namespace UnityEngine.UI
     {
         private string _text = "";
         private int _fontSize = 14;
+        private Font _font;
 
         protected Text()
         {
@@ -32,6 +33,12 @@ namespace UnityEngine.UI
         {
             get { return _fontSize; }
             set { _fontSize = value; }
+        }
+
+        public Font font
+        {
+            get { return _font; }
+            set { _font = value; }
         }
     }
 
