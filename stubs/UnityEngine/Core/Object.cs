@@ -26,9 +26,8 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            var o = other as Object;
-            if (o == null && other != null) return false;
-            return this == o;
+            if (ReferenceEquals(this, other)) return true;
+            return other == null && Destroyed;
         }
 
         public override int GetHashCode()

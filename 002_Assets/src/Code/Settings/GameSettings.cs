@@ -41,7 +41,6 @@ namespace Code.Settings
 		public static void Load()
 		{
 			TemplateDataManager.Load();
-			GameConfig.Instance.NameSetting.Load();
 			if (Instance == null)
 			{
 				var holder = new GameObject("GameSettings");

@@ -6,7 +6,7 @@ namespace Code.Settings.PlayerData
 	public enum ItemId
 	{
 		Gold = 1,
-		Money = 2,
+		Money = 3,
 		Score = 5,
 	}
 }
