@@ -1,4 +1,4 @@
-namespace Gun {
+namespace Assets.Code.Gun {
     /// <summary>
     /// 枪械属性
     /// </summary>
@@ -51,6 +51,11 @@ namespace Gun {
         /// <summary>
         /// 全自动射击
         /// </summary>
-        AutoShoot
+        AutoShoot,
+        BowFullTimeMs,
+        BowMaxDrawLength,
+        BowMinDrawLength,
+        BowIBOSpeed,
+        BowPeakDrawWeight
     }
 }

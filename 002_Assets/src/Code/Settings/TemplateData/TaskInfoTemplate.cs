@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Code.Settings.PlayerData;
 using LumenWorks.Framework.IO.Csv;
 
-namespace Code.Settings.TemplateData
+namespace Assets.Code.TemplateData
 {
     public class TaskInfoTemplate
     {

@@ -2,7 +2,7 @@ using Code.TemplateData;
 using System.Collections.Generic;
 using LumenWorks.Framework.IO.Csv;
 
-namespace Code.Settings.TemplateData
+namespace Assets.Code.TemplateData
 {
     public class TaskInfoTemplateManager : CsvTemplateReader
     {
@@ -64,6 +64,19 @@ namespace Code.Settings.TemplateData
         AttrUpCountTask = 104,
         WeaponCountTask = 105,
         DropGroundCountTask = 106,
+        DailyDestroyItemCountTask = 201,
+        DailyModeDestroyCountTask = 202,
+        DailyClassicRanpageCountTask = 203,
+        DailyArcadeFeverCountTask = 204,
+        DailyComboCountTask = 205,
+        DailyClassicNoMissTask = 206,
+        DailySkeetPerfectTask = 207,
+        DailyArcadeCombo5CountTask = 208,
+        DailySkeetFarCountTask = 209,
+        DailyClassicOneBloodTimeTask = 210,
+        DailyScoreCountTask = 211,
+        DailyScoreAboveTask = 212,
+        DailyWatchAdsTask = 213,
     }
 
 
@@ -72,5 +85,6 @@ namespace Code.Settings.TemplateData
         ThisDay = 1,
         ThisGame = 2,
         OnlyOnce = 3,
+        ConsecutiveTask = 4,
     }
 }

@@ -146,7 +146,7 @@ namespace Assets.Code.Views.Battle
 
         private void ShowGameOver(BattleUIType type, bool needCheckVideo)
         {
-            BattleOverHint.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Gameover_mode" + (GameController.Instance.LevelType + 1));
+            BattleOverHint.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Gameover_mode" + ((int)GameController.Instance.LevelType + 1));
             BattleGameOverCanvas.gameObject.SetActive(true);
             BattleOverAnimator.SetTrigger("Begin");
 
