@@ -31,7 +31,7 @@ public class StartViewController : MonoBehaviour {
         HintController.Instance.Target = StartGameMode1Button.transform;
 
         
-        if (GameController.Instance.State != GameController.GameState.Game)
+        if (GameController.Instance.State != GameState.Running)
         {
             foreach (var pool in PoolManager.Pools)
             {
