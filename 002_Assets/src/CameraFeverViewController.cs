@@ -1,3 +1,4 @@
+using Assets.Code.Models;
 using UnityEngine;
 
 public class CameraFeverViewController : MonoBehaviour

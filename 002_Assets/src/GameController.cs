@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Code.Core;
+using Assets.Code.Core.Window;
 using Assets.Code.Models;
 using Assets.Code.Views.Battle;
 using Code.Settings;

@@ -55,6 +55,14 @@ public class NumberLabelController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the number beside the icon the label already has (the coin of a price, the video of a video unlock).
+    /// </summary>
+    public void UpdateBy(int number)
+    {
+        Number.text = number.ToString();
+    }
+
     public void UpdateBy(string label, string icon = null)
     {
         Number.text = label;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Core.Window;
 using Code.Settings;
-using Code.Utils;
-using DefaultNamespace;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.SceneManagement;

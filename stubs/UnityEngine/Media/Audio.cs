@@ -155,4 +155,19 @@ namespace UnityEngine.Audio
             return new[] { group };
         }
     }
+
+    /// <summary>A mixer snapshot (a set of mixer values): TransitionTo makes it the mixer's current one.</summary>
+    public class AudioMixerSnapshot : Object
+    {
+        internal static AudioMixerSnapshot Current;
+
+        internal AudioMixerSnapshot()
+        {
+        }
+
+        public void TransitionTo(float timeToReach)
+        {
+            Current = this;
+        }
+    }
 }

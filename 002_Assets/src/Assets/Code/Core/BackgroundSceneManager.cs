@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Assets.Code.Core;
 using Assets.Code.Core.Window;
-using Assets.Code.ViewController;
 
 namespace Assets.Code.Core
 {
@@ -47,8 +46,8 @@ namespace Assets.Code.Core
             if (_currentScene != null)
             {
                 prev = _currentScene.SceneName;
-                _currentScene = _sceneList[UnityEngine.Random.Range(0, _sceneList.Count)];
             }
+            _currentScene = _sceneList[UnityEngine.Random.Range(0, _sceneList.Count)];
             if (!string.IsNullOrEmpty(nextSceneName))
             {
                 foreach (var sceneItem in _sceneList)
@@ -78,11 +77,11 @@ namespace Assets.Code.Core
                             {
                                 SceneManager.UnloadSceneAsync(prev);
                             }
+                        }
 
-                            if (OnBackgroundLoadedEvent != null)
-                            {
-                                OnBackgroundLoadedEvent();
-                            }
+                        if (OnBackgroundLoadedEvent != null)
+                        {
+                            OnBackgroundLoadedEvent();
                         }
                     });
             }

@@ -86,7 +86,7 @@ namespace Assets.Code.Views.AchieveFloatingWindow
             achieveContext.WaitTimeOut = 2.5f;
 
             //打开悬浮弹窗
-            WindowManager.Instance.OpenWindow("AchieveFloatingWindow", context: achieveContext);
+            WindowManager.Instance.OpenWindow("AchieveFloatingWindow", rawContext: achieveContext);
         }
 
         private void OnWindowInited(object context)

@@ -1,0 +1,11 @@
+/// <summary>
+/// The UI's sounds.
+/// </summary>
+public enum SoundType
+{
+    NormalSound,
+    PurchaseSound,
+    InsufficientSound,
+    EquipSound,
+    UpgradeSound,
+}
