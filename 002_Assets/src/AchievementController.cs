@@ -1,4 +1,3 @@
-using Assets.Code.Core.Scene;
 using Assets.Code.Models;
 using Assets.Code.TemplateData;
 using Assets.Code.Utils;

@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 using Assets.Code.Utils;
 using Assets.Code.Views;
-using Code.Configs;
 using Code.Settings;
 using Code.TemplateData;
 

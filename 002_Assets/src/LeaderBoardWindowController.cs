@@ -287,7 +287,7 @@ public class LeaderBoardWindowController : MonoBehaviour
         if (results != null)
         {
             var score = results[0];
-            SelfItem.UpdateBy(new LeaderBoardItemContext(score), false);
+            SelfItem.UpdateBy(new LeaderBoardItemContext(score, 0), false);
         }
     }
 

@@ -11,7 +11,6 @@ using Code.TemplateData;
 using SmartLocalization;
 using Code.Settings.Product;
 using Code.Settings.PlayerData;
-using Code.Enemy;
 using DG.Tweening;
 
 public class SceneMapController : MonoBehaviour

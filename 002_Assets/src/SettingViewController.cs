@@ -9,7 +9,6 @@ using Assets.Code.Views.FloatingWindow;
 using Assets.Code.Views;
 using Assets.Code.Core;
 using Assets.Code.Settings;
-using Code.Enemy;
 using DG.Tweening;
 using System.Collections.Generic;
 using System;
@@ -104,7 +103,7 @@ public class SettingViewController : MonoBehaviour
     }
     bool _redeemClickFlag = false;
     //Reward web services URL
-    string _myWebServiceURL = "https://rewards.example/code";
+    string _myWebServiceURL = GameSettings.RedeemUrl;
     AsyncActionManager _asyncManager = new AsyncActionManager();
     //Exchange redemption code
 

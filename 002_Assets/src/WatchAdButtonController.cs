@@ -1,4 +1,3 @@
-using Assets.Code.UI;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.SceneManagement;

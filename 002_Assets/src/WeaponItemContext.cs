@@ -1,5 +1,4 @@
 using Code.TemplateData;
-using Code.Utils;
 
 public class WeaponItemContext
 {

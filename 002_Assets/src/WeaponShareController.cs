@@ -1,9 +1,8 @@
 using Assets.Code.Core;
-using Assets.Code.Settings.Product;
+using Code.Settings.Product;
 using Code.Gun;
 using Code.Settings;
 using Code.TemplateData;
-using Code.Views;
 using Newtonsoft.Json.Linq;
 using PathologicalGames;
 using SmartLocalization;
@@ -12,7 +11,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Assets.Code.Utils.Android;
 using Assets.Code.Utils;
 using Assets.Code.Settings;
 

@@ -237,14 +237,14 @@ public class WeaponViewController : MonoBehaviour
 
                 WeaponStatus status = WeaponStatus.NotUsed;
 
-                UnlockType type = UnlockType.AutoStored;
+                UnlockType unlockType = UnlockType.AutoStored;
                 int leftCount = -1;
                 int unlockValue =0;
 
                 if (!isOwned)
                 {
                     status = WeaponStatus.NotOwnedByCondition;
-                    type = item.UnlockConditionType;
+                    unlockType = item.UnlockConditionType;
                     leftCount = (int) item.UnlockConditionValue;
                     unlockValue = (int) item.UnlockConditionValue2;
                 }
@@ -254,7 +254,7 @@ public class WeaponViewController : MonoBehaviour
                     if (!ownedData.IsUnlock)
                     {
                         status = WeaponStatus.NotOwnedByCondition;
-                        type = ownedData.UnlockType;
+                        unlockType = ownedData.UnlockType;
                         leftCount = ownedData.LeftCount;
                         unlockValue = ownedData.UnlockValue;
 
@@ -329,7 +329,7 @@ public class WeaponViewController : MonoBehaviour
                     Status = status,
 
 
-                    UnlockType = type,
+                    UnlockType = unlockType,
                     UnlockValue = leftCount,
                     UnlockValue2 = unlockValue,
                     UnlockedIconPath = entity.Icon,
@@ -485,9 +485,9 @@ public class WeaponViewController : MonoBehaviour
         _isInfoShown = true;
         OnShowInfo();
 
-        foreach (GameObject go in NeedToHideFirst)
+        foreach (GameObject hideGo in NeedToHideFirst)
         {
-            go.SetActive(true);
+            hideGo.SetActive(true);
         }
 
 

@@ -24,6 +24,8 @@ namespace Code.Settings
 		public static float CameraFieldOfView = 60f;
 		public static string TransferUploadUrl = string.Empty;
 		public static string TransferDownloadUrl = string.Empty;
+		public static string LeaderBoardUrl = string.Empty;
+		public static string RedeemUrl = string.Empty;
 		public static List<int> GoldenGuns = new List<int>();
 		public static bool NeedBanner;
 
@@ -53,6 +55,8 @@ namespace Code.Settings
 			CameraFieldOfView = settings.CameraFieldOfView;
 			TransferUploadUrl = settings.TransferUploadUrl;
 			TransferDownloadUrl = settings.TransferDownloadUrl;
+			LeaderBoardUrl = settings.LeaderBoardUrl;
+			RedeemUrl = settings.RedeemUrl;
 			GoldenGuns = settings.GoldenGuns;
 			NeedBanner = settings.NeedBanner;
 			Instance.MaxArcadeUnlockScore = settings.MaxArcadeUnlockScore;
@@ -149,6 +153,8 @@ namespace Code.Settings
 			public float CameraFieldOfView;
 			public string TransferUploadUrl;
 			public string TransferDownloadUrl;
+			public string LeaderBoardUrl;
+			public string RedeemUrl;
 			public List<int> GoldenGuns;
 			public bool NeedBanner;
 			public int MaxArcadeUnlockScore;

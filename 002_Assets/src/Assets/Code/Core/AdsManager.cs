@@ -5,7 +5,6 @@ using UnityEngine;
 using Umeng;
 using Assets.Code.Core;
 using Assets.Code.Core.Window;
-using Assets.Code.ViewController;
 using Assets.Code.Utils;
 using Together;
 using Assets.Code.Conditions;
@@ -40,6 +39,12 @@ namespace Assets.Code.Core
             {
                 Instance = this;
             }
+        }
+
+        private void Start()
+        {
+            Init();
+            PreloadAds();
         }
 
         public void Init()

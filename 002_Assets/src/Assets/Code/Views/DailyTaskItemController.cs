@@ -31,7 +31,7 @@ namespace Assets.Code.Views
 
             this.Context.ItemNum = context.MyTask.TemplateData.Prize[0];
             var image = this.ReceiveButton.GetComponent<Image>();
-            if (this.Context.MyTask.State == TaskState.TaskProcess)
+            if (this.Context.MyTask.State == TaskState.TaskRunning)
             {
                 this.ReceiveButton.interactable = false;
                 image.enabled = false;

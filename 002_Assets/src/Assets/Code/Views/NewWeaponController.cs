@@ -12,6 +12,7 @@ using DG.Tweening;
 using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
+using PlayerData = Code.Settings.PlayerData;
 
 namespace Assets.Code.Views
 {

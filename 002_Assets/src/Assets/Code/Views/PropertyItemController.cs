@@ -6,7 +6,6 @@ using Code.Settings.PlayerData;
 using Assets.Code.Views.FloatingWindow;
 using Assets.Code.Views;
 using Assets.Code.Core;
-using Code.Enemy;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine;

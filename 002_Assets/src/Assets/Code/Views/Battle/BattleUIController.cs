@@ -213,6 +213,7 @@ namespace Assets.Code.Views.Battle
                 {
                     GameSettings.Instance.PlayerSaveData.MyRecordData.ClassicAccumulateScore += _context.CurrentScore;
                 }
+                Core.LeaderBoardManager.LeaderBoardManager.Instance.SubmitScore((Core.LeaderBoardManager.LeaderBoardType)GameController.Instance.LevelType, _context.CurrentScore);
             }
         }
 

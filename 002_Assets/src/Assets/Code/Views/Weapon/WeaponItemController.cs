@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
 using Assets.Code.Views.Weapon;
-using Assets.Code.Views.Action;
 using Assets.Code.Core;
 using Code.Settings;
 using Code.Settings.Product;

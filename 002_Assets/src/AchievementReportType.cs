@@ -1,0 +1,8 @@
+/// <summary>
+/// How an achievement shows before it is reached: plainly, or as a secret ("???" on a black icon).
+/// </summary>
+public enum AchievementReportType
+{
+    NormalReport,
+    SecrectReport,
+}
