@@ -50,7 +50,7 @@ public class ComboController : ProgressItemBase
 
             EmotionController.Play(EmotionController.EmotionType.Good, 3, true);
         }
-        else if (arg2 == FeverModel.FeverState.Initial || arg2 == FeverModel.FeverState.None)
+        else if (arg2 == FeverModel.FeverState.Initial || arg2 == FeverModel.FeverState.Normal)
         {
             ClearTweeners();
             _feverStopTweener = DOTween.To(x=>

@@ -3,16 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Core;
-using Assets.Code.Dialog;
 using Assets.Code.Gun;
 using Assets.Code.Gun.SpecialSkill;
 using Assets.Code.Models;
-using Assets.Code.Models.PlayerSkill;
 using Assets.Code.Utils;
 using Assets.Code.Views;
 using Assets.Code.Views.Battle;
 using Assets.Code.Views.PlayerSkill;
-using Code.Explode;
 using Code.Gun;
 using Code.Item;
 using Code.Settings;
@@ -29,7 +26,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using MK.Glow;
 using Umeng;
-using Code.Story;
 using Random = UnityEngine.Random;
 
 #pragma warning disable 108 // new keyword hiding

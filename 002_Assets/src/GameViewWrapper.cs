@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Code.InputController;
 using Assets.Code.Core;
 using Code.TemplateData;
 using Assets.Code.Core.Window;
@@ -11,9 +10,7 @@ using Assets.Code.Utils;
 using MK.Glow;
 using Assets.Code.Gun;
 using Code.Gun;
-using Assets.Code.Models.Persistence;
 using Code.Settings;
-using Code.TimerHelper;
 
 public class GameViewWrapper : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.Utils;
+using Code.TemplateData;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -126,6 +127,8 @@ namespace Code.Settings
 		public float LevelExtraItemPercent;
 		public float FeverCoinBonusMultiple;
 		public float FeverScoreBonusMultiple;
+		// what the fever adds to the player's attributes while it lasts
+		public IntAttribute<PlayerAttribute> FeverExtraAttribute;
 	}
 
 	/// <summary>

@@ -15,6 +15,10 @@ namespace Code.TemplateData
         /// 解锁条件的值, 满足其中一个即可: 1=2=3
         /// </summary>
         public string UnlockValue = string.Empty;
+        /// <summary>
+        /// 技能加给玩家的属性, 与属性同名的列
+        /// </summary>
+        public IntAttribute<PlayerAttribute> Attribute;
 
         public static PlayerSkillTemplateData ParseFromCsv(CsvReader reader)
         {
@@ -24,6 +28,7 @@ namespace Code.TemplateData
                 SkillSubId = int.Parse(reader["SkillSubId"]),
                 UnlockCondition = (UnlockConditionType)Enum.Parse(typeof(UnlockConditionType), reader["UnlockCondition"]),
                 UnlockValue = reader["UnlockValue"],
+                Attribute = IntAttribute<PlayerAttribute>.ParseFromCsv(reader),
             };
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Settings.Level;
 using Assets.Code.TemplateData;
 
 namespace Assets.Code.Views.Battle

@@ -5,7 +5,6 @@ using Assets.Code.Conditions;
 using Assets.Code.Core;
 using Assets.Code.Core.Window;
 using Assets.Code.Gun;
-using Assets.Code.Scripts;
 using Assets.Code.Utils;
 using Assets.Code.Views.FloatingWindow;
 using Code.Settings;

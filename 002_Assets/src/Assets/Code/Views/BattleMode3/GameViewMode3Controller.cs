@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Assets.Code.Controllers;
 using Assets.Code.Core;
 using Assets.Code.Models;
 using Assets.Code.Utils;
 using Assets.Code.Views.Battle;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Code.Controllers;
-using Code.Data;
 using Code.Models;
 using Code.Settings;
 using Code.Settings.PlayerData;

@@ -4,7 +4,6 @@ using Assets.Code.Core;
 using Assets.Code.Core.PlayerSkill;
 using Assets.Code.Core.Window;
 using Assets.Code.Settings;
-using Assets.Code.Settings.PlayerSkill;
 using Assets.Code.Utils;
 using Code.TemplateData;
 using UnityEngine;
