@@ -256,7 +256,7 @@ public class ItemGenerator : MonoBehaviour
             {
                 continue;
             }
-            var distance = Vector3.Distance(item.transform.position, aimPosition);
+            var distance = (item.transform.position - aimPosition).magnitude;
             if (distance <= bestDistance)
             {
                 bestDistance = distance;

@@ -8,6 +8,7 @@ using Assets.Code.Gun;
 using Assets.Code.Utils;
 using Assets.Code.Views.FloatingWindow;
 using Code.Settings;
+using PlayerData = Code.Settings.PlayerData;
 using CodeStage.AntiCheat.ObscuredTypes;
 using DG.Tweening;
 using Umeng;
