@@ -18,6 +18,7 @@ public class LevelController : MonoBehaviour
     public event Action<LevelController> OnLevelDataChanged;
 
     private NormalLevelModel _currentLevel;
+    private bool _isPlaying;
 
     public NormalLevelModel CurrentLevel
     {
@@ -26,7 +27,7 @@ public class LevelController : MonoBehaviour
 
     public FeverModel FeverModel
     {
-        get { return _currentLevel == null ? null : _currentLevel.FeverModel; }
+        get { return _currentLevel.FeverModel; }
     }
 
     public virtual void Awake()
@@ -59,7 +60,7 @@ public class LevelController : MonoBehaviour
         InvokeLevelDataChangeEvent();
     }
 
-    public virtual void OnDestroy()
+    void OnDestroy()
     {
         if (GameController.Instance != null)
         {
@@ -100,8 +101,6 @@ public class LevelController : MonoBehaviour
                 break;
         }
     }
-
-    private bool _isPlaying;
 
     /// <summary>
     /// The first game of the battle starts once the view is in place (GameReadyEvent); restarts and reborns
