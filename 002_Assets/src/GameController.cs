@@ -117,12 +117,19 @@ public class GameController : MonoBehaviour
             case GlobalEvent.GameLevelStartEvent:
                 LevelType = (PlayLevelType)args.Arg0;
                 _reborn = false;
-                WindowManager.Instance.OpenWindow(BattleWindowName);
+                WindowManager.Instance.OpenWindow(BattleWindowName, window => MyGameViewer.GameRestart());
                 break;
             case GlobalEvent.GameReadyEvent:
-                State = GameState.Prepare;
+                if (State == GameState.Idle || State == GameState.Finish)
+                {
+                    State = GameState.Prepare;
+                }
                 break;
             case GlobalEvent.GameStartEvent:
+                if (State == GameState.Finishing)
+                {
+                    MyGameViewer.GameRestart();
+                }
                 _reborn = false;
                 State = GameState.Start;
                 State = GameState.Running;
@@ -148,6 +155,7 @@ public class GameController : MonoBehaviour
                 break;
             case GlobalEvent.GameRebornEvent:
                 State = GameState.Reborn;
+                MyGameViewer.GameReborn();
                 break;
             case GlobalEvent.GameFinishingEvent:
                 State = GameState.Finishing;
@@ -156,6 +164,7 @@ public class GameController : MonoBehaviour
                 CancelSlowTime(TimeScaleType.All);
                 Time.timeScale = 1f;
                 State = GameState.Finish;
+                MyGameViewer.GameFinishReset();
                 WindowManager.Instance.CloseWindow(BattleWindowName);
                 WindowManager.Instance.OpenWindow("Start", null, null, null, LoadSceneMode.Additive);
                 if (args.Arg0 == 1)
