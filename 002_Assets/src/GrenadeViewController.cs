@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Code.Models.Grenade;
 using Assets.Code.Utils;
-using Assets.Code.Views.Fx;
 using Code.TemplateData;
 using Code.TemplateData.DataManager;
 using UnityEngine;

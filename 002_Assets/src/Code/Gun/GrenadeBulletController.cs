@@ -5,7 +5,6 @@ using Code.TemplateData;
 using PathologicalGames;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Assets.Code.Models.Effect;
 using Assets.Code.Models;
 
 namespace Code.Gun

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Assets.Code.Gun.SpecialSkill;
 using Assets.Code.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -74,6 +75,7 @@ namespace Code.Settings
 		public FeverConfig SkeetModeFeverConfig;
 		public ScoreToRankConfig ScoreToRankConfig;
 		public SceneConfig SceneConfig;
+		public SpecialSkillConfig SpecialSkillConfig;
 
 		[JsonIgnore]
 		public NameSetting NameSetting;
@@ -189,5 +191,27 @@ namespace Code.Settings
 	{
 		public int SceneId;
 		public List<int> GunIdList;
+	}
+
+	/// <summary>
+	/// The guns' special skills: one configured prototype per skill id, its class named by "$type".
+	/// </summary>
+	public class SpecialSkillConfig
+	{
+		[JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
+		public Dictionary<SpecialSkillBase.Type, SpecialSkillBase> Skills;
+
+		/// <summary>
+		/// A new skill cloned from the prototype of that id, null for an id not configured.
+		/// </summary>
+		public SpecialSkillBase CreateById(int id)
+		{
+			SpecialSkillBase prototype;
+			if (!Skills.TryGetValue((SpecialSkillBase.Type)id, out prototype))
+			{
+				return null;
+			}
+			return prototype.Clone();
+		}
 	}
 }

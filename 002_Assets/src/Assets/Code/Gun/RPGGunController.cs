@@ -1,10 +1,8 @@
 using UnityEngine;
-using Code.UI;
 using Code.Settings;
 using Code.Models;
 using Assets.Code.Models;
 using Code.Gun;
-using Code.Core.Effect;
 using Assets.Code.Utils;
 using Assets.Code.Core;
 using Code.Gun.Bullet;

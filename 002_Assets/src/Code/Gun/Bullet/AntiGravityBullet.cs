@@ -31,6 +31,8 @@ namespace Code.Gun.Bullet
             bulletController.BulletData = this;
             bulletController.LifeTime = 5;
             bulletController.Destination = destination;
+            bulletController.Direction = destination.normalized;
+            bulletController.InitForSpawn();
         }
 
         public override void Hit(Vector3 worldPos)

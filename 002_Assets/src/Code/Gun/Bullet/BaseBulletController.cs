@@ -193,6 +193,7 @@ namespace Code.Gun.Bullet
             }
 
             _destroyed = true;
+            OnHitted();
             
             if (LevelController.Instance!=null)
             {

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Code.Gun.Bullet
 {
+	using Assets.Code.Gun;
 	using Assets.Code.Utils;
 
 	using Code.Gun;

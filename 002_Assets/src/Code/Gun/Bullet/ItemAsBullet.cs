@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace Code.Gun.Bullet
 {
-	using System;
 	using System.Collections.Generic;
 	using System.Linq;
 

@@ -4,8 +4,6 @@ using Random = UnityEngine.Random;
 
 namespace Code.Gun.Bullet
 {
-	using System;
-
 	using Assets.Code.Gun;
 	using Assets.Code.Models;
 	using Assets.Code.Utils;

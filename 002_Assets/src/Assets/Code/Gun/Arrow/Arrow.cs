@@ -1,10 +1,7 @@
-using DefaultNamespace;
 using UnityEngine;
 using Code.TemplateData;
 using Code.Gun.Bullet;
-using Code.Utils;
 using Code.Settings;
-using Code.IO;
 using Assets.Code.Core.Window;
 using Assets.Code.Models;
 using Assets.Code.Utils;

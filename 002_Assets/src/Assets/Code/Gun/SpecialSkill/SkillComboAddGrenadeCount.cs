@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Code.Core;
-using Code.SpecialSkill;
 using Code.Models;
 using Assets.Code.Models;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using Code.SpecialSkill;
 using Code.Gun;
 using Code.Gun.Bullet;
 using Assets.Code.Core;

@@ -1,11 +1,9 @@
 using UnityEngine;
-using Code.SpecialSkill;
 using Code.Gun;
 using Code.Gun.Bullet;
 using Assets.Code.Core;
 
 using Code.Core;
-using Assets.Code.Core.Effect;
 
 namespace Assets.Code.Gun.SpecialSkill
 {

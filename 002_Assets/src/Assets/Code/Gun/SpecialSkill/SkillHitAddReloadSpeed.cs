@@ -2,7 +2,6 @@ using Assets.Code.Core;
 using Assets.Code.Models;
 using Code.Gun;
 using Code.Gun.Bullet;
-using Code.SpecialSkill;
 
 namespace Assets.Code.Gun.SpecialSkill
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Code.SpecialSkill;
 using Code.Gun;
 using Code.Gun.Bullet;
 using Assets.Code.Core;

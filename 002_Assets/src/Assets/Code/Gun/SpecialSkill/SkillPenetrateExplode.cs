@@ -1,12 +1,10 @@
 using UnityEngine;
 
-using Code.SpecialSkill;
 using Code.Gun;
 using Code.Gun.Bullet;
 using Assets.Code.Core;
 using Code.Core;
 
-using Code.Core.Effect;
 
 
 

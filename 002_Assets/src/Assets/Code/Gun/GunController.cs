@@ -1,15 +1,11 @@
-using Gun;
 using System;
 using System.Linq;
 using Assets.Code.Core;
 using Assets.Code.Core.Buff;
-using Assets.Code.Core.Observers.Event;
 using Assets.Code.Gun;
-using Assets.Code.Gun.Bullet;
 using UnityEngine;
 using UnityEngine.UI;
 using Stateless;
-using Assets.Code.GameLobby;
 using Assets.Code.Gun.SpecialSkill;
 using Assets.Code.Models;
 using Assets.Code.Utils;
@@ -18,35 +14,11 @@ using Code.Gun.Bullet;
 using Code.Settings;
 using Code.TemplateData;
 using Code.Views.Emotion;
-using Code.Views.Ingame;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;
 
-public class GunItemViewModeController : MonoBehaviour
-{
-    public GameObject SubItem;
-
-    void Awake()
-    {
-        if(SubItem != null)
-        {
-            SubItem.SetActive(false);
-        }
-    }
-
-    public void ShowSubItem(string layerName)
-    {
-        if (SubItem != null)
-        {
-            SubItem.layer = LayerMask.NameToLayer(layerName);
-            SubItem.gameObject.SetActive(true);
-        }
-    }
-
-}
-
-namespace Gun
+namespace Assets.Code.Gun
 {
     /// <summary>
     /// 枪支控制器，包含射击，换弹等逻辑。
@@ -66,9 +38,11 @@ namespace Gun
         public enum GunTrigger
         {
             StartReload,
+            Reload = StartReload,
             FinishReload,
             ClipEmpty,
             BulletShot,
+            Triggered = BulletShot,
             FinishNextBulletReload,
             Replace
         }
@@ -137,7 +111,7 @@ namespace Gun
 
         public ObscuredInt TempAmmunitionCount = 60;
 
-        private ObscuredIntAttribute<GunAttribute> _currentAttribute = new ObscuredIntAttribute<GunAttribute>();
+        protected ObscuredIntAttribute<GunAttribute> _currentAttribute = new ObscuredIntAttribute<GunAttribute>();
 
         public string GunModelSuffixName = "";
 
@@ -188,7 +162,7 @@ namespace Gun
         /// <summary>
         /// 射击精准度辅助类
         /// </summary>
-        private AccuracyInfo _accuracyInfo;
+        protected AccuracyInfo _accuracyInfo;
 
         private StateMachine<GunState, GunTrigger> _stateMachine;
 
@@ -214,6 +188,11 @@ namespace Gun
         internal BuffHelper BuffManager = new BuffHelper();
         private GameObject _castIndicator;
 
+        /// <summary>
+        /// 特殊功能按钮，只有有特殊功能的枪才显示
+        /// </summary>
+        protected Button SpecialButton;
+
         public int ItemId
         {
             get
@@ -233,6 +212,29 @@ namespace Gun
                 return _stateMachine.State;
             }
         }
+
+        public GunTemplateData Data
+        {
+            get { return _templateData; }
+        }
+
+        public SpeicalSkillManager SkillManager
+        {
+            get { return _speicalSkillManager; }
+        }
+
+        /// <summary>
+        /// 换弹时间，秒
+        /// </summary>
+        public float ReloadInterval
+        {
+            get { return _reloadInterval; }
+        }
+
+        /// <summary>
+        /// 上一次开枪是否震动了镜头
+        /// </summary>
+        public bool IsLastFireShake { get; private set; }
 
         /// <summary>
         /// 当前武器的属性，包含当前弹匣什么的。
@@ -341,7 +343,7 @@ namespace Gun
             RecalculateAttribute();
         }
 
-        internal void RecalculateAttribute()
+        internal virtual void RecalculateAttribute()
         {
             _shootInterval = 60f / (1 + _playerModel.TotalAttribute.GetPercentValue(PlayerAttribute.ShootSpeedIncreasePercent) + SpecialAttribute.GetPercentValue(PlayerAttribute.ShootSpeedIncreasePercent)) / _templateData.Attribute[GunAttribute.RoundPerMin];
 
@@ -352,11 +354,11 @@ namespace Gun
             _reloadInterval = _currentAttribute[GunAttribute.ReloadTime] / 1000f /(1 + _playerModel.TotalAttribute.GetPercentValue(PlayerAttribute.ReloadSpeedExtraPercent) + SpecialAttribute.GetPercentValue(PlayerAttribute.ReloadSpeedExtraPercent));
         }
 
-        public virtual Vector3 AdvancedAim(Vector3 aimPosition, out bool IsRayCastObject)
+        public virtual Vector3 AdvancedAim(Vector2 aimPosition, out RaycastHit? rayCastHit, float maxDistance = 500)
         {
             var ray = Camera.main.ScreenPointToRay(aimPosition);
             RaycastHit hit;
-            if(Physics.SphereCast(ray.origin, GameConfig.Instance.SphereCastRadius, ray.direction, out hit, 500f, _raycastLayerMask))
+            if(Physics.SphereCast(ray.origin, GameConfig.Instance.SphereCastRadius, ray.direction, out hit, maxDistance, _raycastLayerMask))
             {
                 Debug.DrawLine(GunViewer.FireEffect.transform.position, hit.point, Color.red);
                 Logger.LogFormat("raycast item, object name={0}, point={1}, dir={2}", hit.transform.root.name, hit.point, (hit.point - GunViewer.FireEffect.transform.position));
@@ -364,7 +366,7 @@ namespace Gun
                 var castPosition = ray.origin + ray.direction * hit.distance;
                 Debug.DrawLine(GunViewer.FireEffect.transform.position, castPosition, Color.yellow);
 
-                IsRayCastObject = true;
+                rayCastHit = hit;
 
                 if(_castIndicator != null)
                 {
@@ -380,8 +382,8 @@ namespace Gun
             }
             else
             {
-                IsRayCastObject = false;
-                return ray.GetPoint(500f);
+                rayCastHit = null;
+                return ray.GetPoint(maxDistance);
             }
         }
 
@@ -427,7 +429,7 @@ namespace Gun
                 // mouse position
 
                 // 计算射线点
-                if(GameConfig.Instance.AimMethod == GameConfig.AimMethodType.PositionOnGenerateZPlane)
+                if(GameConfig.Instance.AimMethod == GameConfig.AimMethodType.PositionOnGenerateZPlane || GameConfig.Instance.AimMethod == GameConfig.AimMethodType.EqualizeAim)
                 {
                     //从摄像机焦点射出一条射线，射出的射线会击中前面出现的一个射线命中点，然后使用这个点计算在玩家平面上镜头看到的点。
                     //根据实际经验，这个是最理想的点
@@ -435,9 +437,9 @@ namespace Gun
                 }
                 else if(GameConfig.Instance.AimMethod == GameConfig.AimMethodType.RayCastOnAutoPlane)
                 {
-                    var isRayCastObject = false;
-                    aimPos = AdvancedAim(shootPosition, out isRayCastObject);
-                    if(!isRayCastObject)
+                    RaycastHit? hit = null;
+                    aimPos = AdvancedAim(shootPosition, out hit);
+                    if(hit == null)
                     {
                         aimPos = MyUtils.GetWorldPositionOnPlane(Camera.main, new Vector3(shootPosition.x, shootPosition.y), ItemGenerator.Instance.ItemGenerateZ);
                     }
@@ -446,8 +448,8 @@ namespace Gun
                 {
                     //从摄像机焦点射出一条射线，射出的射线会击中前面出现的一个射线命中点，然后使用这个点计算在玩家平面上镜头看到的点。
                     //根据实际经验，这个是最理想的点
-                    bool isRayCastObject;
-                    aimPos = AdvancedAim(shootPosition, out isRayCastObject);
+                    RaycastHit? hit;
+                    aimPos = AdvancedAim(shootPosition, out hit);
                 }
 
                 // 若为打空子弹导致CD未结束
@@ -459,6 +461,7 @@ namespace Gun
                     {
                         PlayOneShot(_dryFire);
                         _lastPlayTime = Time.time;
+                        IsLastFireShake = false;
 
                         var emController = EmotionController.Instance;
                         if(emController != null)
@@ -557,7 +560,23 @@ namespace Gun
             _currentShakeTime = Mathf.Clamp(_currentShakeTime, 0.4f, 1.5f);
 
             // 镜头震动
-            var recoilDirection = (bestPos - transform.position).normalized;
+            ShakeCamera(bestPos);
+            PlayOneShot(ClipFire);
+            _stateMachine.Fire(GunTrigger.BulletShot);
+        }
+
+        /// <summary>
+        /// 镜头震动，再次震动上一枪的镜头（比如狙击镜复位后）也用这个
+        /// </summary>
+        public void ShakeCamera(Vector3 aimPosition)
+        {
+            IsLastFireShake = true;
+            CameraShake(aimPosition);
+        }
+
+        protected virtual void CameraShake(Vector3 aimPosition)
+        {
+            var recoilDirection = (aimPosition - transform.position).normalized;
             var recoil = Mathf.Min(_currentAttribute[GunAttribute.Recoil] * GameConfig.Instance.CameraShakeStrengthPerRecoil, GameConfig.Instance.MaxScreenShakeStrength);
             var rotationDirection = new Vector3(-1, 0, recoilDirection.x > 0 ? 0.2f : -0.2f);
             if (GameSettings.Instance.PlayerSaveData.MyRecordData.IsShakeScreenOn)
@@ -565,8 +584,6 @@ namespace Gun
                 ProCamera2DShake.Instance.Shake(ScreenShakeDuration, recoilDirection * recoil * _currentShakeTime, 1, 0.1f,
                     -1f, rotationDirection * recoil * _currentShakeTime, 0.1f);
             }
-            PlayOneShot(ClipFire);
-            _stateMachine.Fire(GunTrigger.BulletShot);
         }
 
         /// <summary>
@@ -577,6 +594,8 @@ namespace Gun
         protected virtual Vector3 FireBullet(Vector3 bestPos, Rigidbody target = null)
         {
             var bullet = Bullet.CreateBullet(_bulletTemplateData, this);
+            _speicalSkillManager.BeforeBulletFire(bullet);
+            _playerModel.PlayerSkillManager.SpecialSkillManager.BeforeBulletFire(bullet);
             var acc = _accuracyInfo.GetTotalSpread() * UnitPerSpread;
             
             
@@ -648,6 +667,7 @@ namespace Gun
 
         private void Awake()
         {
+            _speicalSkillManager.SpecialAttribute = SpecialAttribute;
             _playerModel = GameController.Instance.ViewWrapper.MyGameModel.PlayerModel;
             GameController.Instance.ViewWrapper.MyGameModel.OnPlayerModelChanged += MyGameModel_OnPlayerModelChanged;
         }
@@ -659,6 +679,7 @@ namespace Gun
             {
                 Destroy(_castIndicator);
             }
+            _speicalSkillManager.Clear();
         }
 
         // Use this for initialization
@@ -699,6 +720,7 @@ namespace Gun
             }
 
             BuffManager.UpdateBuffList(Time.deltaTime);
+            _speicalSkillManager.Update(Time.deltaTime);
 
         }
 
@@ -711,6 +733,38 @@ namespace Gun
             {
                 ClipText.text = _playerModel.CurrentAttribute[PlayerAttribute.AmmunitionCount].ToString();
             }
+        }
+
+        /// <summary>
+        /// 手指移动时瞄准：准星移到手指对应的瞄准点
+        /// </summary>
+        public virtual void AimByMouse(Vector2 mousePosition, Vector2? aimOffset = null)
+        {
+            if (aimOffset != null)
+            {
+                mousePosition += aimOffset.Value;
+            }
+
+            Vector3 aimPos = mousePosition;
+            if (UseRayCastAim)
+            {
+                if (GameConfig.Instance.AimMethod == GameConfig.AimMethodType.PositionOnGenerateZPlane || GameConfig.Instance.AimMethod == GameConfig.AimMethodType.EqualizeAim)
+                {
+                    aimPos = MyUtils.GetWorldPositionOnPlane(Camera.main, mousePosition, ItemGenerator.Instance.ItemGenerateZ);
+                }
+                else
+                {
+                    RaycastHit? hit;
+                    aimPos = AdvancedAim(mousePosition, out hit);
+                    if (hit == null && GameConfig.Instance.AimMethod == GameConfig.AimMethodType.RayCastOnAutoPlane)
+                    {
+                        aimPos = MyUtils.GetWorldPositionOnPlane(Camera.main, mousePosition, ItemGenerator.Instance.ItemGenerateZ);
+                    }
+                }
+            }
+
+            AimPosition = aimPos;
+            GunSightController.MovePosition(aimPos);
         }
 
         /// <summary>
@@ -916,6 +970,70 @@ namespace Gun
             PlayOneShot(_clipDraw);
         }
 
+        /// <summary>
+        /// 换成临时枪时，把手里的枪扔出去
+        /// </summary>
+        public void ThrowGunAway()
+        {
+            EndFire();
+            GunViewer.ThrowGunAway();
+        }
+
+        public virtual void OnBulletSpawned(BaseBulletController bulletController)
+        {
+            GunViewer.ShowBulletAt(bulletController.Direction);
+        }
+
+        /// <summary>
+        /// 子弹回收前，给记着自己子弹的枪用
+        /// </summary>
+        public virtual void OnBulletBeforeDespawned(BaseBulletController bulletController)
+        {
+        }
+
+        public void SetSpecialButton(Button button)
+        {
+            SpecialButton = button;
+            OnSpecialButtonSet(button);
+        }
+
+        /// <summary>
+        /// 普通枪没有特殊功能，隐藏按钮
+        /// </summary>
+        protected virtual void OnSpecialButtonSet(Button button)
+        {
+            SetSpecialButtonActive(false);
+        }
+
+        /// <summary>
+        /// 特殊功能，普通枪没有
+        /// </summary>
+        public virtual void OnSpecialButtonClick()
+        {
+        }
+
+        public void SetSpecialButtonActive(bool active)
+        {
+            if (SpecialButton != null)
+            {
+                SpecialButton.gameObject.SetActive(active);
+            }
+        }
+
+        /// <summary>
+        /// 特殊按钮冷却，毫秒
+        /// </summary>
+        public void SpecialButtonStartCd(int cdMs)
+        {
+            if (SpecialButton == null)
+            {
+                return;
+            }
+            var button = SpecialButton;
+            button.interactable = false;
+            GameController.Instance.StartCoroutine(MyUtils.DelayTask(cdMs / 1000f, () => { button.interactable = true; }));
+        }
+
         public virtual void SetLookAtPosition(Vector3 position)
         {
             AimPosition = position;
@@ -976,6 +1094,7 @@ namespace Gun
         public void CheckEvent(GlobalEvent e, GlobalEventArgs args)
         {
             _speicalSkillManager.CheckEvent(e, args);
+            _playerModel.PlayerSkillManager.SpecialSkillManager.CheckEvent(e, args);
         }
     }
 }

@@ -1,0 +1,6 @@
+public enum WeaponTextureType
+{
+    Normal,
+    Black,
+    Gold,
+}
