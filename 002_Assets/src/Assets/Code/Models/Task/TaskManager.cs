@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Code.Settings;
 using Code.Settings.PlayerData;
-using Code.Settings.Record;
 using Code.TemplateData;
 using CodeStage.AntiCheat.ObscuredTypes;
 using HotpotHeroServer.GameLogic.Settings.DropBag;
