@@ -1,0 +1,49 @@
+using System.IO;
+using Assets.Code.Utils;
+using Code.Settings;
+using Code.Settings.PlayerData;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerDataTests
+    {
+        [Fact]
+        public void ProgressSurvivesARestart()
+        {
+            var persistent = Host.Boot("SplashWindow");
+            GameSettings.Load();
+            Assert.True(File.Exists(FileHelper.CombinePersistPath(GameSettings.SaveFileName)));
+            var data = GameSettings.Instance.PlayerSaveData;
+            Assert.Equal(1001, data.EquipmentData.Weapon1.ItemId);
+
+            data.Inventory.Add(ItemId.Gold, 1000);
+            Assert.True(data.PlayerAttributeLevelData.UpgradeLevel(PlayerAttribute.Hp));
+            Assert.True(data.ProductData.BuyItem(1002));
+            data.EquipmentData.EquipSlot(data.EquipmentData.Weapon1, 1002);
+            data.MyRecordData.HighestScore = 1234;
+            GameSettings.Save();
+
+            Host.Boot("SplashWindow", persistent);
+            GameSettings.Load();
+            data = GameSettings.Instance.PlayerSaveData;
+            Assert.Equal(1000 - 100 - 500, data.Inventory.GetNum(ItemId.Gold));
+            Assert.Equal(1, data.PlayerAttributeLevelData.GetAttributeLevel(PlayerAttribute.Hp));
+            Assert.True(data.ProductData.IsOwned(1002));
+            Assert.Equal(1002, data.EquipmentData.Weapon1.ItemId);
+            Assert.Equal(1234, data.MyRecordData.HighestScore);
+        }
+
+        [Fact]
+        public void TheSaveFileIsEncryptedAndReadBack()
+        {
+            Host.Boot("SplashWindow");
+            GameSettings.Load();
+            var raw = File.ReadAllText(FileHelper.CombinePersistPath(GameSettings.SaveFileName));
+            Assert.DoesNotContain("MyRecordData", raw);
+            var json = JObject.Parse(FileHelper.ReadFileInPersistentOrDefault(GameSettings.SaveFileName, true));
+            Assert.NotNull(json["MyRecordData"]);
+        }
+    }
+}
