@@ -9,6 +9,11 @@ public class BackActionController : MonoBehaviour
         GlobalNofitier.Instance.OnEvent += OnGlobalEvent;
     }
 
+    private void OnDestroy()
+    {
+        GlobalNofitier.Instance.OnEvent -= OnGlobalEvent;
+    }
+
     private void OnGlobalEvent(GlobalEvent arg1, GlobalEventArgs arg2)
     {
         switch (arg1)

@@ -61,6 +61,7 @@ namespace Assets.Code.Core
             }
 
             GameSettings.Instance.PlayerSaveData.MyRecordData.CurrentSceneMapName = _currentScene.SceneName;
+            GameSettings.ScheduleSave();
 
             if (WindowManager.Instance.GetWindowBy(_currentScene.SceneName) == null
                 && !SceneManager.GetSceneByName(_currentScene.SceneName).IsValid())
