@@ -126,7 +126,8 @@ public class GameController : MonoBehaviour
                 }
                 break;
             case GlobalEvent.GameStartEvent:
-                if (State == GameState.Finishing)
+                // the first start comes when the view is ready (Prepare); a restart (resumed first) sets it up again
+                if (State != GameState.Prepare)
                 {
                     MyGameViewer.GameRestart();
                 }
@@ -249,11 +250,11 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// A player may be reborn once a game.
+    /// Whether the player has been reborn in this game (a player may be reborn once a game).
     /// </summary>
     public bool CheckRebornStatus()
     {
-        return !_reborn;
+        return _reborn;
     }
 
     public void SetRebornStatus()

@@ -90,6 +90,8 @@ public class LevelController : MonoBehaviour
         switch (state)
         {
             case GameState.Start:
+                // the classic mode counts the ammunition; the skeet mode, as the time mode, does not
+                GameConfig.Instance.UnlimitedAmmo = LevelType == PlayLevelType.SkeetLevel;
                 _currentLevel.StartGame();
                 break;
             case GameState.Reborn:

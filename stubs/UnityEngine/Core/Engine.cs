@@ -17,6 +17,12 @@ namespace UnityEngine
             public string Method;
             public float Due;
             public float Repeat;
+            public bool Unscaled;
+
+            public float Now
+            {
+                get { return Unscaled ? Time.unscaledTime : Time.time; }
+            }
         }
 
         private static readonly List<InvokeCall> Invokes = new List<InvokeCall>();
@@ -162,6 +168,7 @@ namespace UnityEngine
             {
                 if (!mb.Destroyed && go.activeInHierarchy) Wake(mb);
             }
+            foreach (var animator in go.AllComponents.OfType<Animator>().ToList()) animator.Play("");
         }
 
         private static void Wake(MonoBehaviour mb)
@@ -306,9 +313,9 @@ namespace UnityEngine
 
         // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float delay, float repeat, bool unscaled = false)
         {
-            Invokes.Add(new InvokeCall { Target = target, Method = method, Due = Time.time + delay, Repeat = repeat });
+            Invokes.Add(new InvokeCall { Target = target, Method = method, Due = (unscaled ? Time.unscaledTime : Time.time) + delay, Repeat = repeat, Unscaled = unscaled });
         }
 
         internal static void CancelInvoke(MonoBehaviour target, string method)
@@ -323,7 +330,7 @@ namespace UnityEngine
 
         private static void RunInvokes()
         {
-            foreach (var call in Invokes.Where(i => i.Due <= Time.time).OrderBy(i => i.Due).ToList())
+            foreach (var call in Invokes.Where(i => i.Due <= i.Now).OrderBy(i => i.Due).ToList())
             {
                 if (!Invokes.Contains(call)) continue;
                 if (call.Target.Destroyed)

@@ -6,14 +6,44 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>Keeps the parameters the scripts set (there is no state machine to consume a trigger: it stays set until reset).</summary>
+    public enum AnimatorUpdateMode
+    {
+        Normal,
+        AnimatePhysics,
+        UnscaledTime
+    }
+
+    /// <summary>An event of an animation clip: the method called on the animator's object when the clip has played
+    /// so many seconds.</summary>
+    [Serializable]
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName = "";
+    }
+
+    /// <summary>A state of the animator's controller as data: the trigger that enters it (empty: the state it starts
+    /// in when its object becomes active) and the events of its clip.</summary>
+    [Serializable]
+    public class AnimatorState
+    {
+        public string trigger = "";
+        public List<AnimationEvent> events = new List<AnimationEvent>();
+    }
+
+    /// <summary>Keeps the parameters the scripts set; nothing is animated, but a state entered (by its trigger, or
+    /// the first state when the object becomes active) calls its clip's events on time. A trigger no state takes
+    /// stays set until reset.</summary>
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
+        public AnimatorUpdateMode updateMode;
+        public List<AnimatorState> states = new List<AnimatorState>();
+
         public void SetTrigger(string name)
         {
-            _parameters[name] = true;
+            _parameters[name] = !Play(name);
         }
 
         public void ResetTrigger(string name)
@@ -24,6 +54,20 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             _parameters[name] = value;
+        }
+
+        internal bool Play(string trigger)
+        {
+            var state = states.FirstOrDefault(s => s.trigger == trigger);
+            if (state == null || !isActiveAndEnabled) return false;
+            foreach (var e in state.events)
+            {
+                foreach (var mb in gameObject.AllComponents.OfType<MonoBehaviour>().Where(m => Engine.FindMethod(m.GetType(), e.functionName) != null))
+                {
+                    Engine.AddInvoke(mb, e.functionName, e.time, 0f, updateMode == AnimatorUpdateMode.UnscaledTime);
+                }
+            }
+            return true;
         }
     }
 

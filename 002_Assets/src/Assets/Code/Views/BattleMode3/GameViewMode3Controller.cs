@@ -248,7 +248,7 @@ namespace Assets.Code.Views.BattleMode3
                 {
                     var obj = Instantiate(_finishResultPrefab, Vector3.zero, Quaternion.identity);
                     obj.transform.SetParent(FinishPrizePanel);
-                    var numberLabel = obj.GetComponentInChildren<NumberLabelController>();
+                    var numberLabel = obj.GetComponentInChildren<NumberLabelController>(true);
                     numberLabel.UpdateBy(_awardList[i].Num, _awardList[i].ItemId);
                 }
             }
