@@ -35,5 +35,49 @@ namespace Game.Tests
         {
             for (var i = 0; i < n; i++) Engine.Frame(Step);
         }
+
+        /// <summary>Starts the game as a player does (splash, then the start screen) and waits for the start screen.</summary>
+        public static string StartGame(string persistent = null)
+        {
+            persistent = Boot("SplashWindow", persistent);
+            for (var i = 0; i < 300 && !WindowLoaded("Start"); i++) Frames(1);
+            Assert.True(WindowLoaded("Start"), "the start screen did not open");
+            return persistent;
+        }
+
+        public static bool WindowLoaded(string windowId)
+        {
+            if (WindowManager.Instance == null) return false;
+            var window = WindowManager.Instance.GetWindowBy(windowId);
+            return window != null && window.WindowStatus == Assets.Code.Core.Window.WindowStatus.Loaded;
+        }
+
+        /// <summary>The active object at a path from a scene root, as the Player finds it.</summary>
+        public static GameObject Find(string path)
+        {
+            var parts = path.Split(new[] { '/' }, 2);
+            for (var i = 0; i < UnityEngine.SceneManagement.SceneManager.sceneCount; i++)
+            {
+                foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
+                {
+                    if (root.name != parts[0]) continue;
+                    var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>A finger on the screen where the object shows, released next frame.</summary>
+        public static void Tap(string path)
+        {
+            var target = Find(path);
+            Assert.True(target != null, "nothing active at " + path);
+            var screen = Camera.main.WorldToScreenPoint(target.transform.position);
+            Input.HostTouch(screen.x, screen.y);
+            Frames(1);
+            Input.HostRelease();
+            Frames(1);
+        }
     }
 }
