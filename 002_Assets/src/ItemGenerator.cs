@@ -298,11 +298,11 @@ public class ItemGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Auto aim goes for live items on screen, never for bombs.
+    /// Auto aim goes for the live items on screen (a bomb too: a shot at a bomb sets it off).
     /// </summary>
     private bool CanAim(HittedController item)
     {
-        if (item == null || item.IsDestroy || item.TemplateData.Type == HitItemTemplate.HitItemType.Bomb)
+        if (item == null || item.IsDestroy)
         {
             return false;
         }

@@ -1,5 +1,5 @@
 // Unity engine stand-in: animators, particle systems, lights and colour gradients. They keep their state; nothing
-// is animated, emitted or lit.
+// is animated, emitted or lit (an animator only calls the events of the clips it enters).
 using System;
 using System.Collections.Generic;
 using System.Linq;
