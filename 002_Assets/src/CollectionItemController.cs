@@ -39,6 +39,7 @@ public class CollectionItemController : MonoBehaviour {
                 if (Context.State == CollectionState.NewOwned)
                 {
                     GameSettings.Instance.PlayerSaveData.ItemCollectionData.CheckItem(Context.ItemId);
+                    GameSettings.ScheduleSave();
                     NewLabel.SetActive(false);
                     Context.State = CollectionState.Owned;
                 }

@@ -115,7 +115,7 @@ public class LeaderBoardWindowController : MonoBehaviour
         DateList.OnSelectionChanged = OnDateChanged;
         DateList.UpdateSelectedItem(1);
         
-        _weaponInfoController = GunInfoPanel.GetComponentInChildren<GunSimpleInfoPanelController>();
+        _weaponInfoController = GunInfoPanel.GetComponentInChildren<GunSimpleInfoPanelController>(true);
     }
 
     void OnDateChanged(int idx)

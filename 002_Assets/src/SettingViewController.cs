@@ -230,7 +230,7 @@ public class SettingViewController : MonoBehaviour
     private IEnumerator DoRedeem(string redeemcode, System.Action<string> callback)
     {
         WindowManager.Instance.OpenWindow("Waiting");
-        var uid = GameSettings.Instance.PlayerSaveData.MyRecordData.GetUid();
+        var uid = GameSettings.Instance.PlayerSaveData.MyRecordData.GetUid(GameSettings.Instance.PlayerSaveData.MyRecordData.GetPlayerName());
 
         WWW www = new WWW(_myWebServiceURL + "/exchange.php?&uid=" + WWW.EscapeURL(uid) + "&code=" + WWW.EscapeURL(redeemcode));
         yield return www;

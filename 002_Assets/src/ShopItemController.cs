@@ -33,6 +33,8 @@ public class ShopItemController : MonoBehaviour {
             SaleDiscountText.text = string.Format("-{0}%", Context.SaleDiscount);
         }
 
+        Name.text = context.Name;
+        Description.text = context.Description;
         Price.text = context.Price;
         Icon.sprite = Resources.Load<Image>("Prefabs/UIPrefabs/Shop/" + context.Icon).sprite;
 

@@ -1,8 +1,9 @@
 /// <summary>
-/// Which list the weapon window shows: guns (main and sub slot) or grenades.
+/// Which list the weapon window shows: guns (main and sub slot) or grenades. Neither is 0: a window that has shown
+/// no list yet builds the first one it is asked for.
 /// </summary>
 public enum WeaponShownType
 {
-    Gun,
+    Gun = 1,
     Grenade,
 }

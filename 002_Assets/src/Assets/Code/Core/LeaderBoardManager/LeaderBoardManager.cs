@@ -53,12 +53,18 @@ namespace Assets.Code.Core.LeaderBoardManager
         }
 
         /// <summary>
-        /// Asks for the player's own line on a board (no line when the player has no score there).
+        /// Asks for the player's own line on a board; the callback runs only when the player has a line there.
         /// </summary>
         public void RequestMyScoreBy(LeaderBoardType type, Action<string> callback)
         {
             var url = string.Format("{0}/leaderboard/{1}/player?name={2}", GameSettings.LeaderBoardUrl, type, WWW.EscapeURL(GetPlayerName()));
-            StartCoroutine(Send(new WWW(url), callback));
+            StartCoroutine(Send(new WWW(url), (reply) =>
+            {
+                if (ToScoreArray(reply) != null)
+                {
+                    callback(reply);
+                }
+            }));
         }
 
         /// <summary>
