@@ -85,6 +85,7 @@ public class GameController : MonoBehaviour
         GlobalNofitier.Instance.OnEvent += OnGlobalEvent;
         WindowManager.Instance.WindowOpened += OnWindowOpened;
         BackgroundSceneManager.Instance.Init();
+        SettingViewController.LoadSetting();
         WindowManager.Instance.OpenWindow("Start");
     }
 

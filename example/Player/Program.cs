@@ -4,9 +4,11 @@
 //   touch X Y     a finger on the screen at X Y (pixels, origin bottom left); release   the finger leaves
 //   tap PATH      touch where the object at PATH shows on screen, release next frame
 //   click PATH    press the UI Button or Toggle at PATH
+//   type PATH TEXT  write TEXT into the UI InputField at PATH and end the edit
 //   key NAME      press a key (Escape is the back key)
 //   show          print the active objects with their texts
 //   quit
+// PATH is Root/Child/... from a scene root; Name#N is the N-th (from 0) child of that name (list items share names).
 using System;
 using System.IO;
 using System.Linq;
@@ -59,6 +61,14 @@ public static class Program
                         Click(Find(rest));
                         Engine.Frame(Step);
                         break;
+                    case "type":
+                        var space = rest.IndexOf(' ');
+                        var field = Find(space < 0 ? rest : rest.Substring(0, space)).GetComponent<InputField>();
+                        if (field == null) throw new ArgumentException("no InputField at " + rest);
+                        field.text = space < 0 ? "" : rest.Substring(space + 1);
+                        field.onEndEdit.Invoke(field.text);
+                        Engine.Frame(Step);
+                        break;
                     case "key":
                         Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
                         Engine.Frame(Step);
@@ -69,7 +79,7 @@ public static class Program
                     case "quit":
                         return;
                     default:
-                        Console.WriteLine("? frames N | touch X Y | release | tap PATH | click PATH | key NAME | show | quit");
+                        Console.WriteLine("? frames N | touch X Y | release | tap PATH | click PATH | type PATH TEXT | key NAME | show | quit");
                         break;
                 }
             }
@@ -90,10 +100,23 @@ public static class Program
         var parts = path.Split(new[] { '/' }, 2);
         foreach (var r in Roots().Where(r => r.name == parts[0]))
         {
-            var t = parts.Length == 1 ? r.transform : r.transform.Find(parts[1]);
+            var t = parts.Length == 1 ? r.transform : Find(r.transform, parts[1]);
             if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
         }
         throw new ArgumentException("no active object at " + path);
+    }
+
+    private static Transform Find(Transform t, string path)
+    {
+        foreach (var part in path.Split('/'))
+        {
+            var hash = part.LastIndexOf('#');
+            var name = hash > 0 ? part.Substring(0, hash) : part;
+            var index = hash > 0 ? int.Parse(part.Substring(hash + 1)) : 0;
+            t = t.Cast<Transform>().Where(c => c.name == name).ElementAtOrDefault(index);
+            if (t == null) return null;
+        }
+        return t;
     }
 
     private static void Click(GameObject go)
