@@ -151,10 +151,14 @@ public class SettingViewController : MonoBehaviour
                                 if (item != null)
                                 {
                                     //若为武器类型则做特殊处理
-                                    if (item.Type == ItemType.Weapon)
+                                    if (item.Type == ItemType.Weapon || item.Type == ItemType.Grenade)
                                     {
                                         unlockItemList.Add(simple);
                                         directSendFlag = false;
+                                    }
+                                    else
+                                    {
+                                        GameSettings.Instance.PlayerSaveData.Inventory.Add(simple.ItemId,simple.Num,"redeem_code");
                                     }
                                 }
                                 else
