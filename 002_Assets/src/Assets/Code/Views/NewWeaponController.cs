@@ -164,6 +164,7 @@ namespace Assets.Code.Views
         {
             ShareButtonObj.SetActive(false);
             GameSettings.Instance.PlayerSaveData.Inventory.Add(PlayerData.ItemId.Gold, (int)ShareGainCoinCount, "share");
+            GameSettings.ScheduleSave();
             WindowManager.Instance.OpenWindow("Waiting", null, null, null, UnityEngine.SceneManagement.LoadSceneMode.Additive);
             Umeng.Analytics.Event("clk_share", "NewWeapon");
             StartCoroutine(DoShare());

@@ -57,6 +57,7 @@ namespace Code.Settings.ItemCollection
 			if (CollectionDatas.TryGetValue(itemId, out info))
 			{
 				info.IsChecked = true;
+				InvokeDataChange();
 			}
 		}
 
