@@ -151,10 +151,14 @@ public class SettingViewController : MonoBehaviour
                                 if (item != null)
                                 {
                                     //若为武器类型则做特殊处理
-                                    if (item.Type == ItemType.Weapon)
+                                    if (item.Type == ItemType.Weapon || item.Type == ItemType.Grenade)
                                     {
                                         unlockItemList.Add(simple);
                                         directSendFlag = false;
+                                    }
+                                    else
+                                    {
+                                        GameSettings.Instance.PlayerSaveData.Inventory.Add(simple.ItemId,simple.Num,"redeem_code");
                                     }
                                 }
                                 else
@@ -230,7 +234,7 @@ public class SettingViewController : MonoBehaviour
     private IEnumerator DoRedeem(string redeemcode, System.Action<string> callback)
     {
         WindowManager.Instance.OpenWindow("Waiting");
-        var uid = GameSettings.Instance.PlayerSaveData.MyRecordData.GetUid();
+        var uid = GameSettings.Instance.PlayerSaveData.MyRecordData.GetUid(GameSettings.Instance.PlayerSaveData.MyRecordData.GetPlayerName());
 
         WWW www = new WWW(_myWebServiceURL + "/exchange.php?&uid=" + WWW.EscapeURL(uid) + "&code=" + WWW.EscapeURL(redeemcode));
         yield return www;
