@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,6 +37,26 @@ namespace Game.Tests
             for (var i = 0; i < n; i++) Engine.Frame(Step);
         }
 
+        /// <summary>Runs frames until the condition holds, giving real time to what runs beside the engine (HTTP).</summary>
+        public static void FramesUntil(Func<bool> condition, string what)
+        {
+            var until = DateTime.Now.AddSeconds(10);
+            while (!condition() && DateTime.Now < until)
+            {
+                Frames(1);
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.True(condition(), what);
+        }
+
+        public static void Type(string path, string text)
+        {
+            var field = Find(path).GetComponent<UnityEngine.UI.InputField>();
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            Frames(1);
+        }
+
         /// <summary>Starts the game as a player does (splash, then the start screen) and waits for the start screen.</summary>
         public static string StartGame(string persistent = null)
         {
@@ -61,11 +82,35 @@ namespace Game.Tests
                 foreach (var root in UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).GetRootGameObjects())
                 {
                     if (root.name != parts[0]) continue;
-                    var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                    var t = root.transform;
+                    foreach (var part in parts.Length == 1 ? new string[0] : parts[1].Split('/'))
+                    {
+                        var hash = part.LastIndexOf('#');
+                        var name = hash > 0 ? part.Substring(0, hash) : part;
+                        t = t == null ? null : t.Cast<Transform>().Where(c => c.name == name).ElementAtOrDefault(hash > 0 ? int.Parse(part.Substring(hash + 1)) : 0);
+                    }
                     if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                 }
             }
             return null;
+        }
+
+        /// <summary>Presses the UI Button or Toggle at the path, then runs a few frames.</summary>
+        public static void Click(string path, int frames = 10)
+        {
+            var go = Find(path);
+            Assert.True(go != null, "nothing active at " + path);
+            var button = go.GetComponent<UnityEngine.UI.Button>();
+            var toggle = go.GetComponent<UnityEngine.UI.Toggle>();
+            Assert.True(button != null && button.HostClick() || toggle != null && toggle.HostClick(), path + " is not clickable");
+            Frames(frames);
+        }
+
+        public static string Text(string path)
+        {
+            var go = Find(path);
+            Assert.True(go != null, "nothing active at " + path);
+            return go.GetComponent<UnityEngine.UI.Text>().text;
         }
 
         /// <summary>A finger on the screen where the object shows, released next frame.</summary>
