@@ -118,6 +118,11 @@ namespace Game.Tests
         {
             var target = Find(path);
             Assert.True(target != null, "nothing active at " + path);
+            Tap(target);
+        }
+
+        public static void Tap(GameObject target)
+        {
             var screen = Camera.main.WorldToScreenPoint(target.transform.position);
             Input.HostTouch(screen.x, screen.y);
             Frames(1);

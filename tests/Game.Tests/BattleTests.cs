@@ -1,0 +1,128 @@
+using System.Linq;
+using Assets.Code.Models;
+using Code.Settings;
+using Code.Settings.PlayerData;
+using Code.TemplateData;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The three modes, started from the start screen and played by touches.</summary>
+    public class BattleTests
+    {
+        private static PlayerModel Player
+        {
+            get { return GameController.Instance.ViewWrapper.MyGameModel.PlayerModel; }
+        }
+
+        private static void Play(string mode)
+        {
+            Host.Tap(mode);
+            Host.FramesUntil(() => GameController.Instance.State == GameState.Running, mode + " did not start");
+        }
+
+        /// <summary>An item of the kind in the air, high enough to be shot.</summary>
+        private static HittedController Flying(HitItemTemplate.HitItemType type)
+        {
+            return Object.FindObjectsOfType<HittedController>().FirstOrDefault(h => h.TemplateData != null && h.TemplateData.Type == type
+                && !h.IsDestroy && h.transform.position.y > 2f && Camera.main.WorldToScreenPoint(h.transform.position).y < Screen.height);
+        }
+
+        private static string UnlockAllModes()
+        {
+            var persistent = Host.StartGame();
+            GameSettings.Instance.PlayerSaveData.MyRecordData.ClassicAccumulateScore = 6000;
+            GameSettings.Save();
+            return Host.StartGame(persistent);
+        }
+
+        [Fact]
+        public void AModeOneGameScoresTheItemsShotAndEndsWithTheResult()
+        {
+            var persistent = Host.StartGame();
+            Play("Mode1");
+            HittedController item = null;
+            Host.FramesUntil(() => (item = Flying(HitItemTemplate.HitItemType.Normal)) != null, "no item was launched");
+            Host.Tap(item.gameObject);
+            Host.FramesUntil(() => Player.Score > 0, "the shot item did not score");
+            Assert.True(item.IsDestroy);
+            var inventory = GameSettings.Instance.PlayerSaveData.Inventory;
+            Host.FramesUntil(() =>
+            {
+                item = Flying(HitItemTemplate.HitItemType.Normal);
+                if (item != null) Host.Tap(item.gameObject);
+                return inventory.GetNum(ItemId.Gold) > 0;
+            }, "combos earned no coins");
+
+            var hp = Player.CurrentHp;
+            Host.FramesUntil(() => Player.CurrentHp < hp, "missed items cost no HP");
+            Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/TipsCanvas") != null || Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null
+                || Host.Find("UIRoot/BattleUI/RebornCanvas") != null, "no result at 0 HP");
+            var coins = inventory.GetNum(ItemId.Gold);
+
+            Host.StartGame(persistent);
+            Assert.Equal(coins, GameSettings.Instance.PlayerSaveData.Inventory.GetNum(ItemId.Gold));
+        }
+
+        [Fact]
+        public void PauseStopsTimeAndResumeCountsDownBackIntoTheGame()
+        {
+            Host.StartGame();
+            Play("Mode1");
+            Host.Click("UIRoot/BattleCanvas/StartPanel/PauseButton");
+            Assert.Equal(GameState.Pause, GameController.Instance.State);
+            Assert.Equal(0f, Time.timeScale);
+            Host.Click("UIRoot/BattleUI/PauseCanvas/ResumeButton");
+            Assert.Equal(GameState.Pause, GameController.Instance.State);
+            Host.Frames(100);
+            Assert.Equal(GameState.Running, GameController.Instance.State);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void TheTimeModeEndsWhenItsTimeRunsOut()
+        {
+            UnlockAllModes();
+            Play("Mode2");
+            var start = Host.Text("UIRoot/BattleCanvas/StartPanel/TimePanel/TimeText");
+            Host.Frames(60);
+            Assert.NotEqual(start, Host.Text("UIRoot/BattleCanvas/StartPanel/TimePanel/TimeText"));
+            Host.Frames(30 * 95);
+            Assert.Equal("00:00", Host.Text("UIRoot/BattleCanvas/StartPanel/TimePanel/TimeText"));
+            Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/NewScoreCanvas/ModeText") != null || Host.Find("UIRoot/BattleUI/TipsCanvas/ModeText") != null,
+                "the time mode did not end");
+        }
+
+        [Fact]
+        public void ASkeetStageWithNoHitsFails()
+        {
+            UnlockAllModes();
+            Play("Mode3");
+            Host.FramesUntil(() => Host.Find("UIRoot/BattleCanvas/FinishPanel/FinishTitleText") != null
+                && Host.Text("UIRoot/BattleCanvas/FinishPanel/FinishTitleText") != "", "the stage did not finish");
+            Assert.Equal("Stage Failed", Host.Text("UIRoot/BattleCanvas/FinishPanel/FinishTitleText"));
+        }
+    
+        [Fact]
+        public void APlayerWhoScoredIsOfferedOneRebornAGame()
+        {
+            Host.StartGame();
+            Play("Mode1");
+            Host.FramesUntil(() =>
+            {
+                var item = Flying(HitItemTemplate.HitItemType.Normal);
+                if (item != null) Host.Tap(item.gameObject);
+                return Player.Score > 60;
+            }, "no score");
+            Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/RebornCanvas") != null, "no reborn offered");
+            Host.Click("UIRoot/BattleUI/RebornCanvas/RebornWithAdsButton", 150);
+            Assert.Equal(GameState.Running, GameController.Instance.State);
+            Assert.Equal(Player.MaxHp, Player.CurrentHp);
+
+            Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/TipsCanvas") != null || Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null,
+                "no result after the second death");
+            Assert.Null(Host.Find("UIRoot/BattleUI/RebornCanvas"));
+        }
+    }
+}
