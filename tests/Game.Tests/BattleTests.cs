@@ -124,5 +124,37 @@ namespace Game.Tests
                 "no result after the second death");
             Assert.Null(Host.Find("UIRoot/BattleUI/RebornCanvas"));
         }
+    
+        [Fact]
+        public void FeverStartsAfterTheNeededCombosAndEndsAfterItsTime()
+        {
+            Host.StartGame();
+            Play("Mode1");
+            var fever = LevelController.Instance.FeverModel;
+            fever.AddCombo(fever.FeverNeedComboCount - 1);
+            Assert.Equal(FeverModel.FeverState.Normal, fever.State);
+            fever.AddCombo(1);
+            Assert.Equal(FeverModel.FeverState.Fever, fever.State);
+            Host.FramesUntil(() => fever.State == FeverModel.FeverState.Normal, "fever did not end");
+        }
+
+        [Fact]
+        public void ASkillPackLetsThePlayerPickASkillThatShowsInTheSkillIcons()
+        {
+            Host.StartGame();
+            Play("Mode1");
+            Player.AddExp(Player.CurrentLevelData.Exp);
+            Host.FramesUntil(() =>
+            {
+                var pack = Flying(HitItemTemplate.HitItemType.Supply);
+                if (pack != null && pack.TemplateData.Id == 207) Host.Tap(pack.gameObject);
+                return Host.WindowLoaded("SkillSelectUI");
+            }, "no skill pack to shoot, or the skill choice did not open");
+            Host.Frames(30);
+            Assert.Equal(GameState.Pause, GameController.Instance.State);
+            Host.Click("UIRoot/SkillSelectUI/BackgroundPanel/OkButton", 150);
+            Assert.Equal(GameState.Running, GameController.Instance.State);
+            Assert.NotNull(Host.Find("UIRoot/BattleCanvas/StartPanel/SkillPanel/SkillIcon(Clone)"));
+        }
     }
 }
