@@ -73,6 +73,8 @@ public class SnipperAimViewController : MonoBehaviour
             var currentGun = GameController.Instance.ViewWrapper.CurrentGun;
             RaycastHit? hit = null;
             ProCamera2DShake.Instance.StopShaking();
+            _originCameraPos = ProCamera2D.Instance.transform.localPosition;
+            _originCameraRotate = Camera.main.transform.localRotation;
 
             var r = Camera.main.ScreenPointToRay(mousePos);
             var bestAim = ItemGenerator.Instance.GetBestAim(r, 15f);
