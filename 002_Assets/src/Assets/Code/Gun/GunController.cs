@@ -921,6 +921,12 @@ namespace Assets.Code.Gun
         /// </summary>
         public virtual void EndReload()
         {
+            // 换弹协程挂在GameController上，枪被换掉销毁后不能再扣弹药
+            if (this == null)
+            {
+                return;
+            }
+
             CalculateReload();
 
             Logger.LogFormat("Clip size {0} total size {1}", _currentAttribute[GunAttribute.ClipSize],
