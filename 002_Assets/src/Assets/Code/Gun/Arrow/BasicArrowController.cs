@@ -192,7 +192,7 @@ namespace Assets.Code.Gun.Arrow
 
 
                 HittedController hittedController = root.GetComponent<HittedController>();
-                if (hittedController != null)
+                if (hittedController != null && !hittedController.IsDestroy)
                 {
                     //中箭
                     transform.position = collision.contacts[0].point;
