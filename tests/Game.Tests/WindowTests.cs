@@ -61,6 +61,8 @@ namespace Game.Tests
             Host.Click("UIRoot/Weapon/Main/UseButton", 30);
             Assert.False(Data.ProductData.IsOwned(1002));
             Assert.True(Host.WindowLoaded("Shop"));
+            Input.HostKey(KeyCode.Escape);
+            Host.Frames(10);
 
             Data.Inventory.Add(ItemId.Gold, 600);
             Open("Weapon", "Weapon");
