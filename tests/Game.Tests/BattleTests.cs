@@ -22,11 +22,36 @@ namespace Game.Tests
             Host.FramesUntil(() => GameController.Instance.State == GameState.Running, mode + " did not start");
         }
 
-        /// <summary>An item of the kind in the air, high enough to be shot.</summary>
+        private static readonly System.Collections.Generic.HashSet<HittedController> Shot = new System.Collections.Generic.HashSet<HittedController>();
+
+        /// <summary>An item of the kind in the air, high enough to be shot, not shot at yet.</summary>
         private static HittedController Flying(HitItemTemplate.HitItemType type)
         {
-            return Object.FindObjectsOfType<HittedController>().FirstOrDefault(h => h.TemplateData != null && h.TemplateData.Type == type
-                && !h.IsDestroy && h.transform.position.y > 2f && Camera.main.WorldToScreenPoint(h.transform.position).y < Screen.height);
+            return Flying(t => t.Type == type);
+        }
+
+        private static HittedController Flying(System.Func<HitItemTemplate, bool> kind)
+        {
+            return Object.FindObjectsOfType<HittedController>().FirstOrDefault(h => h.TemplateData != null && kind(h.TemplateData)
+                && !h.IsDestroy && !Shot.Contains(h) && h.transform.position.y > 2f && Camera.main.WorldToScreenPoint(h.transform.position).y < Screen.height);
+        }
+
+        private static void ShootAt(HittedController item)
+        {
+            Shot.Add(item);
+            Host.Tap(item.gameObject);
+        }
+
+        /// <summary>Shoots every normal item that flies (picking a skill when a skill pack was hit) until the condition holds.</summary>
+        private static void KeepShooting(System.Func<bool> condition, string what)
+        {
+            Host.FramesUntil(() =>
+            {
+                if (Host.Find("UIRoot/SkillSelectUI/BackgroundPanel/OkButton") != null) Host.Click("UIRoot/SkillSelectUI/BackgroundPanel/OkButton", 120);
+                var item = Flying(HitItemTemplate.HitItemType.Normal);
+                if (item != null) ShootAt(item);
+                return condition();
+            }, what);
         }
 
         private static string UnlockAllModes()
@@ -44,16 +69,11 @@ namespace Game.Tests
             Play("Mode1");
             HittedController item = null;
             Host.FramesUntil(() => (item = Flying(HitItemTemplate.HitItemType.Normal)) != null, "no item was launched");
-            Host.Tap(item.gameObject);
+            ShootAt(item);
             Host.FramesUntil(() => Player.Score > 0, "the shot item did not score");
             Assert.True(item.IsDestroy);
             var inventory = GameSettings.Instance.PlayerSaveData.Inventory;
-            Host.FramesUntil(() =>
-            {
-                item = Flying(HitItemTemplate.HitItemType.Normal);
-                if (item != null) Host.Tap(item.gameObject);
-                return inventory.GetNum(ItemId.Gold) > 0;
-            }, "combos earned no coins");
+            KeepShooting(() => inventory.GetNum(ItemId.Gold) > 0, "combos earned no coins");
 
             var hp = Player.CurrentHp;
             Host.FramesUntil(() => Player.CurrentHp < hp, "missed items cost no HP");
@@ -109,12 +129,7 @@ namespace Game.Tests
         {
             Host.StartGame();
             Play("Mode1");
-            Host.FramesUntil(() =>
-            {
-                var item = Flying(HitItemTemplate.HitItemType.Normal);
-                if (item != null) Host.Tap(item.gameObject);
-                return Player.Score > 60;
-            }, "no score");
+            KeepShooting(() => Player.Score > 60, "no score");
             Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/RebornCanvas") != null, "no reborn offered");
             Host.Click("UIRoot/BattleUI/RebornCanvas/RebornWithAdsButton", 150);
             Assert.Equal(GameState.Running, GameController.Instance.State);
@@ -146,8 +161,8 @@ namespace Game.Tests
             Player.AddExp(Player.CurrentLevelData.Exp);
             Host.FramesUntil(() =>
             {
-                var pack = Flying(HitItemTemplate.HitItemType.Supply);
-                if (pack != null && pack.TemplateData.Id == 207) Host.Tap(pack.gameObject);
+                var pack = Flying(t => t.Id == 207);
+                if (pack != null) ShootAt(pack);
                 return Host.WindowLoaded("SkillSelectUI");
             }, "no skill pack to shoot, or the skill choice did not open");
             Host.Frames(30);

@@ -28,6 +28,7 @@ namespace Game.Tests
             persistent = persistent ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Debug.Output = TextWriter.Null;
             Engine.Boot(DataPath, persistent, firstScene);
+            UnityEngine.Random.InitState(7);
             Frames(1);
             return persistent;
         }
@@ -37,10 +38,17 @@ namespace Game.Tests
             for (var i = 0; i < n; i++) Engine.Frame(Step);
         }
 
-        /// <summary>Runs frames until the condition holds, giving real time to what runs beside the engine (HTTP).</summary>
+        /// <summary>Runs frames (at most a simulated minute and a half) until the condition holds.</summary>
         public static void FramesUntil(Func<bool> condition, string what)
         {
-            var until = DateTime.Now.AddSeconds(10);
+            for (var i = 0; i < 2700 && !condition(); i++) Frames(1);
+            Assert.True(condition(), what);
+        }
+
+        /// <summary>Runs frames until the condition holds, giving real time to what runs beside the engine (HTTP).</summary>
+        public static void FramesUntilAnswered(Func<bool> condition, string what)
+        {
+            var until = DateTime.Now.AddSeconds(20);
             while (!condition() && DateTime.Now < until)
             {
                 Frames(1);

@@ -71,14 +71,14 @@ namespace Game.Tests
             _server.StartGame();
             Host.Click("UIRoot/BottomCanvas/Setting", 30);
             Redeem("WELCOME");
-            Host.FramesUntil(() => Data.Inventory.GetNum(ItemId.Gold) == 500, "the good code was not granted");
+            Host.FramesUntilAnswered(() => Data.Inventory.GetNum(ItemId.Gold) == 500, "the good code was not granted");
             Host.Frames(90);
 
             Redeem("WELCOME");
-            Host.FramesUntil(() => Toast() == "兑换码已使用过", "no prompt for a used code");
+            Host.FramesUntilAnswered(() => Toast() == "兑换码已使用过", "no prompt for a used code");
             Host.Frames(90);
             Redeem("NO-SUCH-CODE");
-            Host.FramesUntil(() => Toast() == "兑换码未找到", "no prompt for an unknown code");
+            Host.FramesUntilAnswered(() => Toast() == "兑换码未找到", "no prompt for an unknown code");
             Assert.Equal(500, Data.Inventory.GetNum(ItemId.Gold));
         }
 
@@ -92,7 +92,7 @@ namespace Game.Tests
             Host.Click("UIRoot/Setting/TransferButton", 30);
             Host.Click("UIRoot/TransferWindow/OldButtonPanel/OldButton");
             string code = null;
-            Host.FramesUntil(() => (code = Host.Text("UIRoot/TransferWindow/OldAccount/TransferCode")).All(char.IsDigit), "no transfer code");
+            Host.FramesUntilAnswered(() => (code = Host.Text("UIRoot/TransferWindow/OldAccount/TransferCode")).All(char.IsDigit), "no transfer code");
 
             _server.StartGame();
             Assert.Equal(0, Data.Inventory.GetNum(ItemId.Gold));
@@ -101,8 +101,8 @@ namespace Game.Tests
             Host.Click("UIRoot/TransferWindow/NewButtonPanel/NewButton");
             Host.Type("UIRoot/TransferWindow/NewAccount/InputCode", code);
             Host.Click("UIRoot/TransferWindow/NewAccount/TransferButton", 1);
-            Host.FramesUntil(() => Data.Inventory.GetNum(ItemId.Gold) == 777, "the save was not carried over");
-            Host.FramesUntil(() => Host.Find("SplashCanvas") != null, "the game did not restart");
+            Host.FramesUntilAnswered(() => Data.Inventory.GetNum(ItemId.Gold) == 777, "the save was not carried over");
+            Host.FramesUntilAnswered(() => Host.Find("SplashCanvas") != null, "the game did not restart");
         }
 
         [Fact]
@@ -126,14 +126,14 @@ namespace Game.Tests
             Assets.Code.Core.LeaderBoardManager.LeaderBoardManager.Instance.SubmitScore(Assets.Code.Core.LeaderBoardManager.LeaderBoardType.Classic, 500);
             Host.Frames(10);
             Host.Click("UIRoot/BottomCanvas/Rank", 30);
-            Host.FramesUntil(() => Host.Find("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#2") != null, "the board did not show");
-            Host.FramesUntil(() => Host.Find("UIRoot/RankWindow/SelfPanel") != null, "the own rank did not show");
+            Host.FramesUntilAnswered(() => Host.Find("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#2") != null, "the board did not show");
+            Host.FramesUntilAnswered(() => Host.Find("UIRoot/RankWindow/SelfPanel") != null, "the own rank did not show");
             Assert.Equal("Ann", Host.Text("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#0/Name"));
             Assert.Equal("2", Host.Text("UIRoot/RankWindow/SelfPanel/RankItem/Rank"));
             Assert.Equal("500", Host.Text("UIRoot/RankWindow/SelfPanel/RankItem/Score"));
 
             Host.Type("UIRoot/RankWindow/NameField", "Sharpshooter");
-            Host.FramesUntil(() => Data.MyRecordData.UserName.StartsWith("Sharpshooter-"), "the name did not change");
+            Host.FramesUntilAnswered(() => Data.MyRecordData.UserName.StartsWith("Sharpshooter-"), "the name did not change");
         }
 
         [Fact]
@@ -141,7 +141,7 @@ namespace Game.Tests
         {
             _server.StartGame();
             Host.Tap("AdTarget/WatchAd");
-            Host.FramesUntil(() => Data.Inventory.GetNum(ItemId.Gold) > 0, "the ad paid nothing");
+            Host.FramesUntilAnswered(() => Data.Inventory.GetNum(ItemId.Gold) > 0, "the ad paid nothing");
             Assert.Equal(Code.Core.WebConfigManager.Instance.Config.OtherConfig.DailyFirstWatchVideoReward, Data.Inventory.GetNum(ItemId.Gold));
         }
     }
