@@ -134,6 +134,10 @@ namespace Game.Tests
 
             Host.Type("UIRoot/RankWindow/NameField", "Sharpshooter");
             Host.FramesUntilAnswered(() => Data.MyRecordData.UserName.StartsWith("Sharpshooter-"), "the name did not change");
+            Host.Click("UIRoot/RankWindow/Modes/Timing");
+            Host.Click("UIRoot/RankWindow/Modes/Classic");
+            Host.FramesUntilAnswered(() => Host.Find("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#1/Name") != null
+                && Host.Text("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#1/Name") == "Sharpshooter", "the board does not show the new name");
         }
 
         [Fact]
