@@ -161,8 +161,9 @@ namespace Game.Tests
             Player.AddExp(Player.CurrentLevelData.Exp);
             Host.FramesUntil(() =>
             {
-                var pack = Flying(t => t.Id == 207);
-                if (pack != null) ShootAt(pack);
+                var pack = Object.FindObjectsOfType<HittedController>().FirstOrDefault(h => h.TemplateData != null && h.TemplateData.Id == 207
+                    && !h.IsDestroy && h.transform.position.y > 2f);
+                if (pack != null) Host.Tap(pack.gameObject);
                 return Host.WindowLoaded("SkillSelectUI");
             }, "no skill pack to shoot, or the skill choice did not open");
             Host.Frames(30);
