@@ -27,6 +27,14 @@ namespace Game.Tests
         {
             persistent = persistent ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Debug.Output = TextWriter.Null;
+            // a fresh process: no singleton of the last boot (a game config that mode 3 changed, a notifier with its listeners),
+            // and the start screen's buttons take hits until one is hit
+            foreach (var type in typeof(GameController).Assembly.GetTypes().Concat(typeof(SmartLocalization.LanguageManager).Assembly.GetTypes()))
+            {
+                var instance = type.GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                if (instance != null && !type.ContainsGenericParameters) instance.SetValue(null, null);
+            }
+            HitButtonController.SetCanHit(true);
             Engine.Boot(DataPath, persistent, firstScene);
             UnityEngine.Random.InitState(7);
             Frames(1);
