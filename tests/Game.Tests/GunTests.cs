@@ -263,5 +263,20 @@ namespace Game.Tests
             Host.FramesUntil(() => fever.State == FeverModel.FeverState.Normal, "fever did not end");
             Assert.Equal(0, (int)Gun.SkillManager.ExtraScorePercent);
         }
+
+        [Fact]
+        public void TheRiflesCombosAddAmmo()
+        {
+            PlayWith(1002);
+            var last = Reserve;
+            var added = false;
+            Player.OnAttributeUpdate += (attribute, value) =>
+            {
+                if (attribute != PlayerAttribute.AmmunitionCount) return;
+                added |= value > last;
+                last = value;
+            };
+            ShootItemsUntil(() => added, "combos added no ammo");
+        }
     }
 }
