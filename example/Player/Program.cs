@@ -6,6 +6,7 @@
 //   click PATH    press the UI Button or Toggle at PATH
 //   type PATH TEXT  write TEXT into the UI InputField at PATH and end the edit
 //   key NAME      press a key (Escape is the back key)
+//   accel X Y Z   the phone's acceleration in g (at rest 0 -1 0); a jolt and back is a shake
 //   show          print the active objects with their texts
 //   quit
 // PATH is Root/Child/... from a scene root; Name#N is the N-th (from 0) child of that name (list items share names).
@@ -73,13 +74,17 @@ public static class Program
                         Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
                         Engine.Frame(Step);
                         break;
+                    case "accel":
+                        Input.HostAcceleration(new Vector3(float.Parse(words[1]), float.Parse(words[2]), float.Parse(words[3])));
+                        Engine.Frame(Step);
+                        break;
                     case "show":
                         Show();
                         break;
                     case "quit":
                         return;
                     default:
-                        Console.WriteLine("? frames N | touch X Y | release | tap PATH | click PATH | type PATH TEXT | key NAME | show | quit");
+                        Console.WriteLine("? frames N | touch X Y | release | tap PATH | click PATH | type PATH TEXT | key NAME | accel X Y Z | show | quit");
                         break;
                 }
             }
