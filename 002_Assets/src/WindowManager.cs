@@ -125,6 +125,11 @@ public class WindowManager : MonoBehaviour {
         return null;
     }
 
+    /// <summary>The first open window of the id that no scene has taken yet (WindowContextInitializer).</summary>
+    public Window GetUntakenWindowBy(string windowId) {
+        return _windows.FirstOrDefault(window => window != null && window.WindowId == windowId && !window.Scene.IsValid());
+    }
+
     public void CloseAllWindow() {
         var fornots = _windows.GetRange(0, _windows.Count);
         for(var i=0;i<fornots.Count;++i) {
@@ -208,7 +213,9 @@ public class WindowManager : MonoBehaviour {
         yield return new WaitForSecondsRealtime(0.1f);
         var loadSceneAsync = SceneManager.LoadSceneAsync(window.WindowId, window.LoadMode);
         yield return loadSceneAsync;
-        window.Scene = SceneManager.GetSceneByName(window.WindowId);
+        if (!window.Scene.IsValid()) {
+            window.Scene = SceneManager.GetSceneByName(window.WindowId);
+        }
         if (!window.Scene.IsValid()) {
             yield break;
         }

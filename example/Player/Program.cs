@@ -7,7 +7,7 @@
 //   type PATH TEXT  write TEXT into the UI InputField at PATH and end the edit
 //   key NAME      press a key (Escape is the back key)
 //   accel X Y Z   the phone's acceleration in g (at rest 0 -1 0); a jolt and back is a shake
-//   show          print the active objects with their texts
+//   show          print the scenes and their active objects with their texts
 //   quit
 // PATH is Root/Child/... from a scene root; Name#N is the N-th (from 0) child of that name (list items share names).
 using System;
@@ -82,6 +82,7 @@ public static class Program
                         Show();
                         break;
                     case "quit":
+                        Engine.Quit();
                         return;
                     default:
                         Console.WriteLine("? frames N | touch X Y | release | tap PATH | click PATH | type PATH TEXT | key NAME | accel X Y Z | show | quit");
@@ -93,6 +94,7 @@ public static class Program
                 Console.WriteLine("! " + e.Message);
             }
         }
+        Engine.Quit();
     }
 
     private static GameObject[] Roots()
@@ -136,7 +138,11 @@ public static class Program
 
     private static void Show()
     {
-        foreach (var r in Roots()) Show(r.transform, 0);
+        for (var i = 0; i < SceneManager.sceneCount; i++)
+        {
+            Console.WriteLine("[" + SceneManager.GetSceneAt(i).name + "]");
+            foreach (var r in SceneManager.GetSceneAt(i).GetRootGameObjects()) Show(r.transform, 0);
+        }
     }
 
     private static void Show(Transform t, int depth)

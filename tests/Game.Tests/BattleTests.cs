@@ -112,6 +112,10 @@ namespace Game.Tests
             Assert.Equal("00:00", Host.Text("UIRoot/BattleCanvas/StartPanel/TimePanel/TimeText"));
             Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/NewScoreCanvas/ModeText") != null || Host.Find("UIRoot/BattleUI/TipsCanvas/ModeText") != null,
                 "the time mode did not end");
+            var log = new System.IO.StringWriter();
+            Debug.Output = log;
+            Host.Click((Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null ? "UIRoot/BattleUI/NewScoreCanvas" : "UIRoot/BattleUI/TipsCanvas") + "/DoubleCoinButton");
+            Assert.DoesNotContain("Extra button is null", log.ToString());
         }
 
         [Fact]

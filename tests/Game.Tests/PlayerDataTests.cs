@@ -1,8 +1,10 @@
 using System.IO;
+using System.Linq;
 using Assets.Code.Utils;
 using Code.Settings;
 using Code.Settings.PlayerData;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -13,7 +15,7 @@ namespace Game.Tests
         public void ProgressSurvivesARestart()
         {
             var persistent = Host.Boot("SplashWindow");
-            GameSettings.Load();
+            Host.Frames(1); // the splash loads the settings and the save
             Assert.True(File.Exists(FileHelper.CombinePersistPath(GameSettings.SaveFileName)));
             var data = GameSettings.Instance.PlayerSaveData;
             Assert.Equal(1001, data.EquipmentData.Weapon1.ItemId);
@@ -22,12 +24,20 @@ namespace Game.Tests
             Assert.True(data.PlayerAttributeLevelData.UpgradeLevel(PlayerAttribute.Hp));
             Assert.True(data.ProductData.BuyItem(1002));
             data.EquipmentData.EquipSlot(data.EquipmentData.Weapon1, 1002);
+            Host.Frames(1);
             data.MyRecordData.HighestScore = 1234;
-            GameSettings.Save();
+            Host.Frames(1);
+            // saved as the game runs
+            Assert.Equal(1234, (int)JObject.Parse(FileHelper.ReadFileInPersistentOrDefault(GameSettings.SaveFileName, true))["MyRecordData"]["HighestScore"]);
+            // a change that marks nothing (a redrawn daily task list) is saved when the game closes
+            data.MyDailyTaskManager.ForceRefresh();
+            var tasks = data.MyDailyTaskManager.TaskDictionary.Keys.ToArray();
+            Engine.Quit();
 
             Host.Boot("SplashWindow", persistent);
             GameSettings.Load();
             data = GameSettings.Instance.PlayerSaveData;
+            Assert.Equal(tasks, data.MyDailyTaskManager.TaskDictionary.Keys);
             Assert.Equal(1000 - 100 - 500, data.Inventory.GetNum(ItemId.Gold));
             Assert.Equal(1, data.PlayerAttributeLevelData.GetAttributeLevel(PlayerAttribute.Hp));
             Assert.True(data.ProductData.IsOwned(1002));

@@ -99,6 +99,9 @@ namespace Game.Tests
             Host.Click("UIRoot/BottomCanvas/Setting", 30);
             Host.Click("UIRoot/Setting/TransferButton", 30);
             Host.Click("UIRoot/TransferWindow/NewButtonPanel/NewButton");
+            Host.Type("UIRoot/TransferWindow/NewAccount/InputCode", "0" + code);
+            Host.Click("UIRoot/TransferWindow/NewAccount/TransferButton", 1);
+            Host.FramesUntilAnswered(() => Toast() == "Transfer failed: wrong code", "no prompt for a wrong code");
             Host.Type("UIRoot/TransferWindow/NewAccount/InputCode", code);
             Host.Click("UIRoot/TransferWindow/NewAccount/TransferButton", 1);
             Host.FramesUntilAnswered(() => Data.Inventory.GetNum(ItemId.Gold) == 777, "the save was not carried over");

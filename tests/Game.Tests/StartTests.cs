@@ -47,7 +47,8 @@ namespace Game.Tests
         {
             Host.StartGame();
             var before = GameSettings.Instance.PlayerSaveData.MyRecordData.CurrentSceneMapName;
-            var next = before == "Background4" ? "Background1" : "Background4";
+            Assert.Equal("Background1", before);
+            var next = "Background4";
             BackgroundSceneManager.Instance.ChangeBackground(next);
             Host.Frames(10);
             Assert.True(SceneManager.GetSceneByName(next).isLoaded);

@@ -16,9 +16,9 @@ namespace Game.Tests
             get { return GameSettings.Instance.PlayerSaveData; }
         }
 
-        private static string Toast()
+        private static string Toast(int index = 0)
         {
-            return Host.Text("UIRoot/FloatingCanvas/Background/Content");
+            return Host.Text("UIRoot/FloatingCanvas#" + index + "/Background/Content");
         }
 
         private static void Open(string target, string windowId)
@@ -76,6 +76,9 @@ namespace Game.Tests
             Host.Click("UIRoot/Weapon/Main/UseButton", 30);
             Assert.False(Data.ProductData.IsOwned(1004));
             Assert.Equal("Purchase failed", Toast());
+            Host.Click("UIRoot/Weapon/Main/GunList/Content/GunSelectedItem(Clone)#6");
+            Host.Click("UIRoot/Weapon/Main/UseButton");
+            Assert.Equal("Score 3000 in one Classic game to unlock", Toast(2));
         }
 
         [Fact]
@@ -83,13 +86,14 @@ namespace Game.Tests
         {
             Host.StartGame();
             Open("Property", "Property");
-            Host.Click("UIRoot/Property/PropertyList/Content/PropertyItem(Clone)#0/UpgradeButton", 30);
-            Assert.Equal("Not enough gold", Toast());
-
             Data.Inventory.Add(ItemId.Gold, 150);
             Host.Click("UIRoot/Property/PropertyList/Content/PropertyItem(Clone)#0/UpgradeButton");
             Assert.Equal(50, Data.Inventory.GetNum(ItemId.Gold));
             Assert.Equal(1, Data.PlayerAttributeLevelData.GetAttributeLevel(PlayerAttribute.Hp));
+
+            Host.Click("UIRoot/Property/PropertyList/Content/PropertyItem(Clone)#0/UpgradeButton", 30);
+            Assert.Equal("Purchase succeeded", Toast());
+            Assert.Equal("Not enough gold", Toast(1));
         }
 
         [Fact]
@@ -111,6 +115,16 @@ namespace Game.Tests
                 BillingService.AnswerPaidForTests(false);
             }
             Assert.True(Data.Inventory.GetNum(ItemId.Gold) > 0);
+        }
+
+        [Fact]
+        public void TheWarehouseShowsTheGoldenSniperWhenItIsOwned()
+        {
+            Host.StartGame();
+            Data.ProductData.UnlockItem(1113);
+            Open("Weapon", "Weapon");
+            Host.Click("UIRoot/Weapon/Main/WarehouseButton", 30);
+            Assert.NotNull(Host.Find("UIRoot/WeaponShare/Warehouse/Guns/Sniper/GoldenSniper(Clone)"));
         }
 
         [Fact]

@@ -77,6 +77,12 @@ namespace UnityEngine
             RunDestroys();
         }
 
+        /// <summary>The application closes: each active script gets OnApplicationQuit.</summary>
+        public static void Quit()
+        {
+            foreach (var mb in Scripts()) mb.Call("OnApplicationQuit");
+        }
+
         /// <summary>Runs frames for the given simulated seconds.</summary>
         public static void Run(float seconds, float dt = 1f / 30f)
         {

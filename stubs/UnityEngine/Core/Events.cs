@@ -28,7 +28,7 @@ namespace UnityEngine.Events
         internal UnityEventBase CopyPersistent(Func<Object, Object> map)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType());
-            copy._persistent = _persistent.Select(p => new PersistentCall { Target = map(p.Target), Method = p.Method, Argument = p.Argument }).ToList();
+            copy._persistent = _persistent.Select(p => new PersistentCall { Target = map(p.Target), Method = p.Method, Argument = p.Argument is Object ? map((Object)p.Argument) : p.Argument }).ToList();
             return copy;
         }
 

@@ -7,7 +7,7 @@
 // Field values: numbers, strings, booleans, enum names, [x, y(, z, w)] for vectors and colors, arrays for lists,
 // {"Field": ...} for nested serializable objects; links to objects: "@Root/Child/Grandchild" (the component of the
 // field's type on that object), to assets: "res:Path" (Resources.Load); UnityEvents: [{"target": "@Path",
-// "method": "Name", "arg": value}].
+// "method": "Name", "arg": value (a "@Path" link: that object)}].
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -128,7 +128,8 @@ namespace UnityEngine
                 foreach (var call in a.Cast<JObject>())
                 {
                     var arg = call["arg"];
-                    ev.AddPersistent(Link((string)call["target"], typeof(GameObject), roots), (string)call["method"], arg == null ? null : arg.ToObject<object>());
+                    var argument = arg == null ? null : arg.Type == JTokenType.String && ((string)arg).StartsWith("@") ? Link((string)arg, typeof(GameObject), roots) : arg.ToObject<object>();
+                    ev.AddPersistent(Link((string)call["target"], typeof(GameObject), roots), (string)call["method"], argument);
                 }
                 return ev;
             }

@@ -10,7 +10,7 @@ namespace Code.Settings
 {
 	/// <summary>
 	/// The player's saved progress and the game's settings (Configs/GameSettings.json).
-	/// Lives on an object kept across scenes: it runs the daily refresh, ticks the task managers and saves when asked.
+	/// Lives on an object kept across scenes: it runs the daily refresh, ticks the task managers and saves what changed, and when the game closes.
 	/// </summary>
 	public class GameSettings : MonoBehaviour
 	{
@@ -117,10 +117,15 @@ namespace Code.Settings
 
 		void LateUpdate()
 		{
-			if (_saveScheduled)
+			if (_saveScheduled || PlayerSaveData != null && PlayerSaveData.NeedSave)
 			{
 				Save();
 			}
+		}
+
+		void OnApplicationQuit()
+		{
+			PlayerSaveData.Save(SaveFileName, true);
 		}
 
 		public class PlayerBaseAttribute

@@ -46,8 +46,13 @@ namespace Assets.Code.Core
             if (_currentScene != null)
             {
                 prev = _currentScene.SceneName;
+                _currentScene = _sceneList[UnityEngine.Random.Range(0, _sceneList.Count)];
             }
-            _currentScene = _sceneList[UnityEngine.Random.Range(0, _sceneList.Count)];
+            else
+            {
+                // the first start, no map saved yet: the map owned from the start
+                _currentScene = _sceneList[0];
+            }
             if (!string.IsNullOrEmpty(nextSceneName))
             {
                 foreach (var sceneItem in _sceneList)

@@ -41,8 +41,13 @@ namespace Assets.Code.Core.Window
                 TargetWindowId = gameObject.scene.name;
             }
 
-            // WindowManager keeps the window, with its context, from the moment it is asked to open.
-            var window = WindowManager.Instance == null ? null : WindowManager.Instance.GetWindowBy(TargetWindowId);
+            // WindowManager keeps the window, with its context, from the moment it is asked to open; of several windows
+            // of that id, this scene is the first one that no scene has taken yet.
+            var window = WindowManager.Instance == null ? null : WindowManager.Instance.GetUntakenWindowBy(TargetWindowId);
+            if (window != null)
+            {
+                window.Scene = gameObject.scene;
+            }
             _context = window == null ? null : window.RawContext;
             _isInited = true;
             if (_onWindowInit != null)
