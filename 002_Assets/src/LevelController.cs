@@ -106,7 +106,7 @@ public class LevelController : MonoBehaviour
 
     /// <summary>
     /// The first game of the battle starts once the view is in place (GameReadyEvent); restarts and reborns
-    /// come as their own events. The game's earnings are saved when it ends.
+    /// come as their own events. When it ends its items are cleared (no more waves) and the earnings are saved.
     /// </summary>
     private void OnGlobalEvent(GlobalEvent e, GlobalEventArgs args)
     {
@@ -122,6 +122,7 @@ public class LevelController : MonoBehaviour
                 _isPlaying = true;
                 break;
             case GlobalEvent.GameFinishingEvent:
+                ItemGenerator.Instance.ClearUp();
                 GameSettings.ScheduleSave();
                 break;
             case GlobalEvent.GameFinishEvent:

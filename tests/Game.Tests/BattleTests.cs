@@ -77,8 +77,16 @@ namespace Game.Tests
 
             var hp = Player.CurrentHp;
             Host.FramesUntil(() => Player.CurrentHp < hp, "missed items cost no HP");
-            Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/TipsCanvas") != null || Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null
-                || Host.Find("UIRoot/BattleUI/RebornCanvas") != null, "no result at 0 HP");
+            Host.FramesUntil(() =>
+            {
+                if (Host.Find("UIRoot/BattleUI/RebornCanvas") != null) Host.Click("UIRoot/BattleUI/RebornCanvas/CancelButton");
+                return Host.Find("UIRoot/BattleUI/TipsCanvas") != null || Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null;
+            }, "no result at 0 HP");
+            var score = (int)Player.Score;
+            Host.Frames(300);
+            Assert.DoesNotContain(Object.FindObjectsOfType<HittedController>(), h => h.TemplateData != null);
+            Assert.Equal(score, (int)Player.Score);
+            Assert.Equal(score, GameSettings.Instance.PlayerSaveData.MyRecordData.HighestScore);
             var coins = inventory.GetNum(ItemId.Gold);
 
             Host.StartGame(persistent);
