@@ -106,7 +106,8 @@ public class LevelController : MonoBehaviour
 
     /// <summary>
     /// The first game of the battle starts once the view is in place (GameReadyEvent); restarts and reborns
-    /// come as their own events. When it ends its items are cleared (no more waves) and the earnings are saved.
+    /// come as their own events. When it ends its items are cleared (no more waves), it is counted and the earnings
+    /// are saved.
     /// </summary>
     private void OnGlobalEvent(GlobalEvent e, GlobalEventArgs args)
     {
@@ -123,6 +124,11 @@ public class LevelController : MonoBehaviour
                 break;
             case GlobalEvent.GameFinishingEvent:
                 ItemGenerator.Instance.ClearUp();
+                // a game is counted once, not again when it ends after a reborn
+                if (!GameController.Instance.CheckRebornStatus())
+                {
+                    GameSettings.Instance.PlayerSaveData.MyRecordData.AddGamePlayCount();
+                }
                 GameSettings.ScheduleSave();
                 break;
             case GlobalEvent.GameFinishEvent:

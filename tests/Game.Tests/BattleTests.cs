@@ -91,6 +91,7 @@ namespace Game.Tests
 
             Host.StartGame(persistent);
             Assert.Equal(coins, GameSettings.Instance.PlayerSaveData.Inventory.GetNum(ItemId.Gold));
+            Assert.Equal(1, GameSettings.Instance.PlayerSaveData.MyRecordData.GamePlayCount);
         }
 
         [Fact]

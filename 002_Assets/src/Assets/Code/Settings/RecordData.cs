@@ -60,6 +60,12 @@ namespace Assets.Code.Settings
             return GamePlayCount <= 8;
         }
 
+        public void AddGamePlayCount()
+        {
+            GamePlayCount++;
+            InvokeDataChange();
+        }
+
         public bool CheckContainNew()
         {
             foreach (bool key in AchievementData.Values)
