@@ -40,6 +40,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnInOneGameTaskCountsFromZeroInEachGame()
+        {
+            Host.StartGame();
+            var inOneArcadeGame = Code.TemplateData.TemplateDataManager.TaskInfoTemplateManager.GetByTaskId(6);
+            var task = GameSettings.Instance.PlayerSaveData.MyDailyTaskManager.AddTask(inOneArcadeGame, true);
+            Host.Tap("Mode1");
+            Host.FramesUntil(() => GameController.Instance.State == GameState.Running, "mode 1 did not start");
+            GlobalNofitier.Instance.Send(GlobalEvent.DailyArcadeCombo5Event, new GlobalEventArgs { Arg0 = (int)PlayLevelType.TimeLevel });
+            Assert.Equal(1, task.Condition.Counter);
+
+            Host.Click("UIRoot/BattleCanvas/StartPanel/PauseButton");
+            Host.Click("UIRoot/BattleUI/PauseCanvas/RestartButton");
+            Assert.Equal(0, task.Condition.Counter);
+        }
+
+        [Fact]
         public void AnAchievementIsReachedByItsEventAndRecorded()
         {
             Host.StartGame();

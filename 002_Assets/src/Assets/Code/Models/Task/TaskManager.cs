@@ -70,7 +70,8 @@ namespace Assets.Code.Models.Task
 
         private void HandleEvent(GlobalEvent eventId, GlobalEventArgs args)
         {
-            if (eventId >= GlobalEvent.CoinChange && eventId <= GlobalEvent.CompleteClassic)
+            if (eventId >= GlobalEvent.CoinChange && eventId <= GlobalEvent.CompleteClassic
+                || eventId == GlobalEvent.GameFinishEvent || eventId == GlobalEvent.InterruptGameEvent)
             {
                 this.OnEventHappen(eventId, args);
             }

@@ -570,6 +570,7 @@ namespace Assets.Code.Views.Battle
         public void OnRestart()
         {
             ScreenShot.gameObject.SetActive(false);
+            GlobalNofitier.Instance.Send(GlobalEvent.InterruptGameEvent, GlobalEventArgs.DefaultNothing);
             GlobalNofitier.Instance.Send(GlobalEvent.GameResumeEvent, GlobalEventArgs.DefaultNothing);
             GlobalNofitier.Instance.Send(GlobalEvent.GameStartEvent, GlobalEventArgs.DefaultNothing);
             WindowManager.Instance.CloseWindow("BattleUI");
