@@ -87,6 +87,7 @@ namespace Game.Tests
             for (var i = 0; i < 3; i++) FireWhenReady();
             Assert.Equal(9, Gun.GetClipCount());
             Assert.Equal("<size=36>9</size>\n/" + reserve, Host.Text(Ammo));
+            Assert.Equal(0.75f, Host.Find(Ammo.Replace("LeftText", "AmmoBar/Fg")).GetComponent<UnityEngine.UI.Image>().fillAmount);
 
             Host.Click("UIRoot/BattleCanvas/StartPanel/ReloadButton");
             Host.FramesUntil(() => Gun.GetClipCount() == 12, "the reload button did not reload");

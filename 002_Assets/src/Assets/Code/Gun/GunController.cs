@@ -39,10 +39,10 @@ namespace Assets.Code.Gun
         {
             StartReload,
             Reload = StartReload,
+            Triggered = StartReload,
             FinishReload,
             ClipEmpty,
             BulletShot,
-            Triggered = BulletShot,
             FinishNextBulletReload,
             Replace
         }
