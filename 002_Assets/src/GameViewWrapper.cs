@@ -164,6 +164,7 @@ public class GameViewWrapper : MonoBehaviour
             MyViewController.SetSpecialButton(CurrentGun);
         }
         MyGameModel.PlayerModel.PlayerSkillManager.OnGunSwitch(_currentGun);
+        GlobalNofitier.Instance.Send(GlobalEvent.GunChangedEvent, GlobalEventArgs.DefaultNothing);
 
 
     }

@@ -90,6 +90,7 @@ namespace Game.Tests
             Assert.Equal(0.75f, Host.Find(Ammo.Replace("LeftText", "AmmoBar/Fg")).GetComponent<UnityEngine.UI.Image>().fillAmount);
 
             Host.Click("UIRoot/BattleCanvas/StartPanel/ReloadButton");
+            Assert.Equal("<size=36>0</size>\n/" + reserve, Host.Text(Ammo));
             Host.FramesUntil(() => Gun.GetClipCount() == 12, "the reload button did not reload");
             Assert.Equal(reserve - 3, Reserve);
 
