@@ -132,6 +132,7 @@ public class GameController : MonoBehaviour
                 {
                     MyGameViewer.GameRestart();
                 }
+                RemoveThrowedWeapons();
                 _reborn = false;
                 State = GameState.Start;
                 State = GameState.Running;
@@ -163,6 +164,7 @@ public class GameController : MonoBehaviour
                 State = GameState.Finishing;
                 break;
             case GlobalEvent.GameFinishEvent:
+                RemoveThrowedWeapons();
                 CancelSlowTime(TimeScaleType.All);
                 Time.timeScale = 1f;
                 State = GameState.Finish;
@@ -175,6 +177,19 @@ public class GameController : MonoBehaviour
                 }
                 break;
         }
+    }
+
+    /// <summary>
+    /// The guns thrown away in a game (GunViewController.ThrowGunAway, also a temporary gun at a restart) go when
+    /// the game is left or the next one starts.
+    /// </summary>
+    private void RemoveThrowedWeapons()
+    {
+        foreach (var weapon in ThrowedWeapons)
+        {
+            Destroy(weapon);
+        }
+        ThrowedWeapons.Clear();
     }
 
     public void RegisterBackButton(Action action)

@@ -177,6 +177,12 @@ namespace Game.Tests
             Player.UpdateAttributeBy(PlayerAttribute.AmmunitionCount, 0);
             ShootItemsUntil(() => Gun.ItemId == 1001, "the temporary gun was not given back when it ran dry", null, true);
             Assert.False(Gun.IsTempGun);
+
+            var thrown = GameController.Instance.ThrowedWeapons.ToList();
+            Assert.NotEmpty(thrown);
+            Host.Click("UIRoot/BattleCanvas/StartPanel/PauseButton");
+            Host.Click("UIRoot/BattleUI/PauseCanvas/RestartButton");
+            Assert.All(thrown, gun => Assert.True(gun == null));
         }
 
         [Fact]
