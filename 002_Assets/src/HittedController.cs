@@ -41,6 +41,8 @@ public class HittedController : MonoBehaviour
     public int PenetrationCost = 1;
     public SupplyType Supply;
     public int SupplyValue;
+    public int DropItemId;
+    public int DropCount;
     public GameObject BreakEffectPrefab;
     public AudioClip BreakClip;
 
@@ -152,7 +154,8 @@ public class HittedController : MonoBehaviour
     }
 
     /// <summary>
-    /// Score (with the player's bonuses), coins (fever and double-gold multiply them) and the supply.
+    /// Score (with the player's bonuses), coins (fever and double-gold multiply them), the dropped items (they fly to
+    /// the inventory) and the supply.
     /// </summary>
     protected virtual void Reward(GameViewController viewer)
     {
@@ -172,6 +175,10 @@ public class HittedController : MonoBehaviour
                 coin *= 2;
             }
             viewer.OnGenerateCoin(transform.position, coin);
+        }
+        if (DropCount > 0)
+        {
+            viewer.OnGenerateItem(transform.position, DropItemId, DropCount);
         }
         GiveSupply(viewer);
     }

@@ -95,6 +95,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AMagicLampDropsGunPiecesThatFlyIntoTheInventory()
+        {
+            Host.StartGame();
+            Play("Mode1");
+            ItemGenerator.Instance.AddAdditionalItem(140, 1);
+            HittedController lamp = null;
+            Host.FramesUntil(() => (lamp = Flying(t => t.Id == 140)) != null, "no lamp was launched");
+            ShootAt(lamp);
+            Host.FramesUntil(() => GameSettings.Instance.PlayerSaveData.Inventory.GetNum(10) == 2, "no gun pieces came");
+        }
+
+        [Fact]
         public void PauseStopsTimeAndResumeCountsDownBackIntoTheGame()
         {
             Host.StartGame();
