@@ -88,6 +88,7 @@ namespace Game.Tests
             Assert.Equal(9, Gun.GetClipCount());
             Assert.Equal("<size=36>9</size>\n/" + reserve, Host.Text(Ammo));
             Assert.Equal(0.75f, Host.Find(Ammo.Replace("LeftText", "AmmoBar/Fg")).GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.NotNull(Host.Find("BulletShell/BulletShell(Clone)"));
 
             Host.Click("UIRoot/BattleCanvas/StartPanel/ReloadButton");
             Assert.Equal("<size=36>0</size>\n/" + reserve, Host.Text(Ammo));
@@ -131,6 +132,7 @@ namespace Game.Tests
             var shot = new System.Collections.Generic.HashSet<HittedController>();
             Host.FramesUntil(() =>
             {
+                if (Host.Find("UIRoot/SkillSelectUI/BackgroundPanel/OkButton") != null) Host.Click("UIRoot/SkillSelectUI/BackgroundPanel/OkButton", 120);
                 var item = Object.FindObjectsOfType<HittedController>().FirstOrDefault(h => h.TemplateData != null && kind(h.TemplateData) && !h.IsDestroy && !shot.Contains(h)
                     && h.transform.position.y > 2f && Camera.main.WorldToScreenPoint(h.transform.position).y < Screen.height);
                 if (item != null && Gun.State == GunController.GunState.Ready)
