@@ -23,6 +23,25 @@ public class BombItemController : HittedController
     public float ExplosiveRadius = 2f;
     public float ExplosiveForce = 15f;
 
+    private bool _broken;
+
+    /// <summary>
+    /// A hit disarms a bomb after its damage (Bullet.HitBody, LightingChainBullet), so the bomb breaks once the
+    /// frame's hits are over: a disarm in the same hit counts.
+    /// </summary>
+    protected override void Break(Vector3 hitPoint)
+    {
+        _broken = true;
+    }
+
+    void LateUpdate()
+    {
+        if (_broken && !IsDestroy)
+        {
+            base.Break(transform.position);
+        }
+    }
+
     protected override int DestroyKind
     {
         get { return CurrentState == State.Armed ? 2 : 0; }

@@ -123,7 +123,7 @@ public class HittedController : MonoBehaviour
         transform.DOPunchScale(Vector3.one * 0.15f, 0.2f, 8, 1f);
     }
 
-    private void Break(Vector3 hitPoint)
+    protected virtual void Break(Vector3 hitPoint)
     {
         IsDestroy = true;
         var viewer = GameController.Instance.MyGameViewer;

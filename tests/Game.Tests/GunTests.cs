@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Code.Core;
 using Assets.Code.Gun;
 using Assets.Code.Models;
 using Code.Gun.Bullet;
@@ -272,6 +273,20 @@ namespace Game.Tests
             ShootItemsUntil(() => Player.Score > before, "nothing scored in fever");
             Host.FramesUntil(() => fever.State == FeverModel.FeverState.Normal, "fever did not end");
             Assert.Equal(0, (int)Gun.SkillManager.ExtraScorePercent);
+        }
+
+        [Fact]
+        public void InFeverTheBounceGunsShotsBreakBombsWithoutHurtingThePlayer()
+        {
+            PlayWith(1006);
+            var fever = LevelController.Instance.FeverModel;
+            fever.AddCombo(fever.FeverNeedComboCount);
+            ItemGenerator.Instance.AddAdditionalItem(190, 1);
+            var hp = Player.CurrentHp;
+            var broken = false;
+            GlobalNofitier.Instance.OnEvent += (e, args) => broken |= e == GlobalEvent.DestroyCountEvent && args.Arg0 == 190;
+            ShootItemsUntil(() => broken, "no bomb was broken", t => t.Type == Code.TemplateData.HitItemTemplate.HitItemType.Bomb);
+            Assert.Equal(hp, Player.CurrentHp);
         }
 
         [Fact]
