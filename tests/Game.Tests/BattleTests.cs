@@ -77,12 +77,33 @@ namespace Game.Tests
 
             var hp = Player.CurrentHp;
             Host.FramesUntil(() => Player.CurrentHp < hp, "missed items cost no HP");
-            Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/TipsCanvas") != null || Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null
-                || Host.Find("UIRoot/BattleUI/RebornCanvas") != null, "no result at 0 HP");
+            Host.FramesUntil(() =>
+            {
+                if (Host.Find("UIRoot/BattleUI/RebornCanvas") != null) Host.Click("UIRoot/BattleUI/RebornCanvas/CancelButton");
+                return Host.Find("UIRoot/BattleUI/TipsCanvas") != null || Host.Find("UIRoot/BattleUI/NewScoreCanvas") != null;
+            }, "no result at 0 HP");
+            var score = (int)Player.Score;
+            Host.Frames(300);
+            Assert.DoesNotContain(Object.FindObjectsOfType<HittedController>(), h => h.TemplateData != null);
+            Assert.Equal(score, (int)Player.Score);
+            Assert.Equal(score, GameSettings.Instance.PlayerSaveData.MyRecordData.HighestScore);
             var coins = inventory.GetNum(ItemId.Gold);
 
             Host.StartGame(persistent);
             Assert.Equal(coins, GameSettings.Instance.PlayerSaveData.Inventory.GetNum(ItemId.Gold));
+            Assert.Equal(1, GameSettings.Instance.PlayerSaveData.MyRecordData.GamePlayCount);
+        }
+
+        [Fact]
+        public void AMagicLampDropsGunPiecesThatFlyIntoTheInventory()
+        {
+            Host.StartGame();
+            Play("Mode1");
+            ItemGenerator.Instance.AddAdditionalItem(140, 1);
+            HittedController lamp = null;
+            Host.FramesUntil(() => (lamp = Flying(t => t.Id == 140)) != null, "no lamp was launched");
+            ShootAt(lamp);
+            Host.FramesUntil(() => GameSettings.Instance.PlayerSaveData.Inventory.GetNum(10) == 2, "no gun pieces came");
         }
 
         [Fact]

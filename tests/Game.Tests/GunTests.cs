@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Code.Core;
 using Assets.Code.Gun;
 using Assets.Code.Models;
 using Code.Gun.Bullet;
@@ -87,8 +88,11 @@ namespace Game.Tests
             for (var i = 0; i < 3; i++) FireWhenReady();
             Assert.Equal(9, Gun.GetClipCount());
             Assert.Equal("<size=36>9</size>\n/" + reserve, Host.Text(Ammo));
+            Assert.Equal(0.75f, Host.Find(Ammo.Replace("LeftText", "AmmoBar/Fg")).GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.NotNull(Host.Find("BulletShell/BulletShell(Clone)"));
 
             Host.Click("UIRoot/BattleCanvas/StartPanel/ReloadButton");
+            Assert.Equal("<size=36>0</size>\n/" + reserve, Host.Text(Ammo));
             Host.FramesUntil(() => Gun.GetClipCount() == 12, "the reload button did not reload");
             Assert.Equal(reserve - 3, Reserve);
 
@@ -129,6 +133,7 @@ namespace Game.Tests
             var shot = new System.Collections.Generic.HashSet<HittedController>();
             Host.FramesUntil(() =>
             {
+                if (Host.Find("UIRoot/SkillSelectUI/BackgroundPanel/OkButton") != null) Host.Click("UIRoot/SkillSelectUI/BackgroundPanel/OkButton", 120);
                 var item = Object.FindObjectsOfType<HittedController>().FirstOrDefault(h => h.TemplateData != null && kind(h.TemplateData) && !h.IsDestroy && !shot.Contains(h)
                     && h.transform.position.y > 2f && Camera.main.WorldToScreenPoint(h.transform.position).y < Screen.height);
                 if (item != null && Gun.State == GunController.GunState.Ready)
@@ -175,6 +180,12 @@ namespace Game.Tests
             Player.UpdateAttributeBy(PlayerAttribute.AmmunitionCount, 0);
             ShootItemsUntil(() => Gun.ItemId == 1001, "the temporary gun was not given back when it ran dry", null, true);
             Assert.False(Gun.IsTempGun);
+
+            var thrown = GameController.Instance.ThrowedWeapons.ToList();
+            Assert.NotEmpty(thrown);
+            Host.Click("UIRoot/BattleCanvas/StartPanel/PauseButton");
+            Host.Click("UIRoot/BattleUI/PauseCanvas/RestartButton");
+            Assert.All(thrown, gun => Assert.True(gun == null));
         }
 
         [Fact]
@@ -262,6 +273,20 @@ namespace Game.Tests
             ShootItemsUntil(() => Player.Score > before, "nothing scored in fever");
             Host.FramesUntil(() => fever.State == FeverModel.FeverState.Normal, "fever did not end");
             Assert.Equal(0, (int)Gun.SkillManager.ExtraScorePercent);
+        }
+
+        [Fact]
+        public void InFeverTheBounceGunsShotsBreakBombsWithoutHurtingThePlayer()
+        {
+            PlayWith(1006);
+            var fever = LevelController.Instance.FeverModel;
+            fever.AddCombo(fever.FeverNeedComboCount);
+            ItemGenerator.Instance.AddAdditionalItem(190, 1);
+            var hp = Player.CurrentHp;
+            var broken = false;
+            GlobalNofitier.Instance.OnEvent += (e, args) => broken |= e == GlobalEvent.DestroyCountEvent && args.Arg0 == 190;
+            ShootItemsUntil(() => broken, "no bomb was broken", t => t.Type == Code.TemplateData.HitItemTemplate.HitItemType.Bomb);
+            Assert.Equal(hp, Player.CurrentHp);
         }
 
         [Fact]
