@@ -42,7 +42,7 @@ namespace Game.Tests
             Host.Tap(item.gameObject);
         }
 
-        /// <summary>Shoots every normal item that flies (picking a skill when a skill pack was hit) until the condition holds.</summary>
+        /// <summary>Shoots every normal item that flies, again if missed (picking a skill when a skill pack was hit), until the condition holds.</summary>
         private static void KeepShooting(System.Func<bool> condition, string what)
         {
             Host.FramesUntil(() =>
@@ -50,6 +50,7 @@ namespace Game.Tests
                 if (Host.Find("UIRoot/SkillSelectUI/BackgroundPanel/OkButton") != null) Host.Click("UIRoot/SkillSelectUI/BackgroundPanel/OkButton", 120);
                 var item = Flying(HitItemTemplate.HitItemType.Normal);
                 if (item != null) ShootAt(item);
+                else Shot.Clear(); // the items missed are shot at again
                 return condition();
             }, what);
         }
