@@ -9,7 +9,7 @@
 //   accel X Y Z   the phone's acceleration in g (at rest 0 -1 0); a jolt and back is a shake
 //   show          print the scenes and their active objects with their texts
 //   quit
-// PATH is Root/Child/... from a scene root; Name#N is the N-th (from 0) child of that name (list items share names).
+// PATH is Root/Child/... from a scene root; Name#N is the N-th (from 0) child, or active root, of that name (list and flying items share names).
 using System;
 using System.IO;
 using System.Linq;
@@ -105,7 +105,10 @@ public static class Program
     private static GameObject Find(string path)
     {
         var parts = path.Split(new[] { '/' }, 2);
-        foreach (var r in Roots().Where(r => r.name == parts[0]))
+        var hash = parts[0].LastIndexOf('#');
+        var name = hash > 0 ? parts[0].Substring(0, hash) : parts[0];
+        var skip = hash > 0 ? int.Parse(parts[0].Substring(hash + 1)) : 0;
+        foreach (var r in Roots().Where(r => r.name == name && r.activeInHierarchy).Skip(skip))
         {
             var t = parts.Length == 1 ? r.transform : Find(r.transform, parts[1]);
             if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
@@ -151,6 +154,8 @@ public static class Program
         var line = new string(' ', depth * 2) + t.name;
         var text = t.GetComponent<Text>();
         if (text != null && text.enabled) line += " \"" + text.text + "\"";
+        var tmp = t.GetComponent<TMPro.TMP_Text>();
+        if (tmp != null && tmp.enabled) line += " \"" + tmp.text + "\"";
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null) line += toggle.isOn ? " [on]" : " [off]";
         if (t.GetComponent<Button>() != null) line += " [button]";
