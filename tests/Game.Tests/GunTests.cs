@@ -287,6 +287,17 @@ namespace Game.Tests
             GlobalNofitier.Instance.OnEvent += (e, args) => broken |= e == GlobalEvent.DestroyCountEvent && args.Arg0 == 190;
             ShootItemsUntil(() => broken, "no bomb was broken", t => t.Type == Code.TemplateData.HitItemTemplate.HitItemType.Bomb);
             Assert.Equal(hp, Player.CurrentHp);
+
+            // a bomb caught by the blast of a ball that ends beside it
+            ItemGenerator.Instance.AddAdditionalItem(190, 1);
+            HittedController bomb = null;
+            Host.FramesUntil(() => (bomb = Object.FindObjectsOfType<BombItemController>().FirstOrDefault(b => !b.IsDestroy && b.transform.position.y > 2f)) != null, "no bomb was launched");
+            FireWhenReady();
+            var ball = Object.FindObjectsOfType<BounceBulletController>().First();
+            ball.transform.position = bomb.transform.position + Vector3.forward * 3f;
+            ball.DestroyMe();
+            Host.FramesUntil(() => bomb.IsDestroy, "the blast did not break the bomb");
+            Assert.Equal(hp, Player.CurrentHp);
         }
 
         [Fact]

@@ -61,6 +61,11 @@ namespace Code.Gun.Bullet
 						continue;
 					}
 					hittedObjectSet.Add(controller);
+					var bombController = controller as BombItemController;
+					if (bullet != null && bullet.CanDestroyBomb && bombController != null)
+					{
+						bombController.CurrentState = BombItemController.State.Disarmed;
+					}
 					controller.Damage(damage, raycastHit.point);
 					if (controller.GetHp() > 0)
 					{
