@@ -160,7 +160,7 @@ public class AmmoController : ProgressItemBase
             LeftText.text = string.Format("<size=36>{0}</size>\n/∞", v);
         }
 
-        LeftText.color = GameController.Instance.ViewWrapper.CurrentGun.ItemId != GameSettings.Instance.PlayerSaveData.EquipmentData.Weapon1.ItemId ? Color.yellow : Color.white;
+        LeftText.color = currentGun != null && currentGun.ItemId != GameSettings.Instance.PlayerSaveData.EquipmentData.Weapon1.ItemId ? Color.yellow : Color.white;
 
     }
 
@@ -221,7 +221,7 @@ public class AmmoController : ProgressItemBase
         var newMax = max;
 
         var currentGun = GameController.Instance.ViewWrapper.CurrentGun;
-        if (currentGun.BulletTemplateData != null)
+        if (currentGun != null && currentGun.BulletTemplateData != null)
         {
             var bulletLeft = currentGun.BulletTemplateData.Attribute[Code.Gun.Bullet.BulletAttribute.AmmunitionCost];
             newMax = max / bulletLeft + (max % bulletLeft > 0 ? 1 : 0);

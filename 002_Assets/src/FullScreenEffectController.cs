@@ -71,7 +71,10 @@ public class FullScreenEffectController : MonoBehaviour
 
         if (_currentHp == 1)
         {
-            InvokeRepeating("UpdateHpCounter", 1, 1);
+            if (!IsInvoking("UpdateHpCounter"))
+            {
+                InvokeRepeating("UpdateHpCounter", 1, 1);
+            }
         }
         else
         {

@@ -827,6 +827,9 @@ public class GameViewController : ProgressItemBase
     private Dictionary<SpecialSkillBase.Type, List<GameObject>> _specialEffectList =
         new Dictionary<SpecialSkillBase.Type, List<GameObject>>();
 
+    private Dictionary<SpecialSkillBase.Type, Coroutine> _specialEffectTimers =
+        new Dictionary<SpecialSkillBase.Type, Coroutine>();
+
     public void OnSpecialEvent(SpecialSkillBase.Type skillType, float despareTime, bool isOn = true, bool needCountDown = true)
     {
         if (isOn)
@@ -872,7 +875,7 @@ public class GameViewController : ProgressItemBase
                 _specialEffectList.Add(skillType, effecteList);
                 if (despareTime > 0f)
                 {
-                    StartCoroutine(MyUtils.DelayTask(despareTime, () =>
+                    _specialEffectTimers[skillType] = StartCoroutine(MyUtils.DelayTask(despareTime, () =>
                    {
                        DestroySpecialEvent(skillType);
                    }));
@@ -881,6 +884,12 @@ public class GameViewController : ProgressItemBase
             else
             {
                 _specialEffectList[skillType].Last().GetComponent<SpecialSkillItemController>().UpdateBy(string.Empty, despareTime, needCountDown);
+                Coroutine timer;
+                if (despareTime > 0f && _specialEffectTimers.TryGetValue(skillType, out timer))
+                {
+                    StopCoroutine(timer);
+                    _specialEffectTimers[skillType] = StartCoroutine(MyUtils.DelayTask(despareTime, () => DestroySpecialEvent(skillType)));
+                }
             }
         }
         else

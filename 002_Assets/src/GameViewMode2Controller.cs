@@ -173,15 +173,18 @@ public class GameViewMode2Controller : GameViewController
             if (isOn)
             {
                 ps.Play(true);
-                GlobalNofitier.Instance.Send(GlobalEvent.DailyArcadeFeverEvent, new GlobalEventArgs()
-                {
-                    Arg0 = (int)GameController.Instance.LevelType
-                });
             }
             else
             {
                 ps.Stop(true, ParticleSystemStopBehavior.StopEmitting);
             }
+        }
+        if (isOn)
+        {
+            GlobalNofitier.Instance.Send(GlobalEvent.DailyArcadeFeverEvent, new GlobalEventArgs()
+            {
+                Arg0 = (int)GameController.Instance.LevelType
+            });
         }
     }
 

@@ -86,8 +86,8 @@ public class HpPanelController : ProgressItemBase
         {
             for (int i = HeartList.Count - changedHp; i > 0; i--)
             {
-                Destroy(HeartList[i].gameObject);
-                HeartList.RemoveAt(i);
+                Destroy(HeartList[HeartList.Count - 1].gameObject);
+                HeartList.RemoveAt(HeartList.Count - 1);
             }
         }
     }

@@ -34,6 +34,7 @@ public class LeaderBoardWindowController : MonoBehaviour
     private LeaderBoardType _currentLeaderBoardType;
     private LeaderBoardDateType _currentLeaderDateType = LeaderBoardDateType.Unknown;
     private bool _isScrolling;
+    private int _boardVersion;
 
     enum LeaderBoardDateType
     {
@@ -77,12 +78,14 @@ public class LeaderBoardWindowController : MonoBehaviour
                 var type = _currentLeaderBoardType;
                 if (_currentLeaderDateType == LeaderBoardDateType.Today)
                     type += 3;
+                var version = _boardVersion;
                 if (
                     !LeaderBoardManager.Instance.RequestScoresBy(type, _viewRankList.Count, 10, (arg) => {
                                 _isRequesting = false;
                                 ShowWaiting(false);
                                 var data = new RankItemResponseData {Data =  arg, startPos = _viewRankList.Count};
-                                _totalData.Enqueue(data);
+                                if (version == _boardVersion)
+                                    _totalData.Enqueue(data);
                          }))
                 {
                     _isRequesting = false;
@@ -97,7 +100,7 @@ public class LeaderBoardWindowController : MonoBehaviour
         InputNameField.onEndEdit.AddListener((arg0) =>
         {
             InputNameField.text = FormatName(arg0);
-            OnEditEnd(arg0);
+            OnEditEnd(InputNameField.text);
 
         });
         InputNameField.onValueChanged.AddListener((arg0) =>
@@ -156,6 +159,8 @@ public class LeaderBoardWindowController : MonoBehaviour
     void LoadLeaderboard(LeaderBoardType type)
     {
         _viewRankList.Clear();
+        _totalData.Clear();
+        var version = ++_boardVersion;
         _currentLeaderBoardType = type;
         if (_currentLeaderDateType == LeaderBoardDateType.Today)
             type += 3;
@@ -177,12 +182,14 @@ public class LeaderBoardWindowController : MonoBehaviour
         {
             ShowWaiting(false);
             var data = new RankItemResponseData { Data = arg, startPos = 0};
-            _totalData.Enqueue(data);
+            if (version == _boardVersion)
+                _totalData.Enqueue(data);
         });
 
         LeaderBoardManager.Instance.RequestMyScoreBy(type, (arg) =>
         {
-            _selfData = arg;
+            if (version == _boardVersion)
+                _selfData = arg;
         });
     }
 

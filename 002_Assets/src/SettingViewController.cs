@@ -126,7 +126,10 @@ public class SettingViewController : MonoBehaviour
             {
                 Logger.Log("redeem :" + obj);
                 RedeemResult rr = new RedeemResult();
-                JsonConvert.PopulateObject(obj, rr);
+                if (obj != null)
+                {
+                    JsonConvert.PopulateObject(obj, rr);
+                }
                 if (rr.code == 0)
                 {
                     if (string.IsNullOrEmpty(rr.items))
@@ -242,7 +245,7 @@ public class SettingViewController : MonoBehaviour
         WindowManager.Instance.CloseWindow("Waiting");
         if (callback != null)
         {
-            callback(www.text);
+            callback(www.error == null ? www.text : null);
         }
     }
 

@@ -35,7 +35,7 @@ public class TransferNewAccountController : MonoBehaviour
 		var context = JsonConvert.DeserializeObject<TransferContext>(json);
 		int localVersion = int.Parse(GameConfig.Build);
 		int errorCode = 0;
-		if (context.code == 0 && localVersion >= context.version)
+		if (context != null && context.code == 0 && localVersion >= context.version)
 		{
 			//检验MD5
 			if (context.CheckMd5())
@@ -56,7 +56,7 @@ public class TransferNewAccountController : MonoBehaviour
 		}
 		else
 		{
-			errorCode = 2;
+			errorCode = context == null ? 1 : 2;
 		}
 
 		if (errorCode == 0)

@@ -33,7 +33,7 @@ public class TransferOldAccountController : MonoBehaviour
 	private void OnResult(string result)
 	{
 		WindowManager.Instance.CloseWindow("Waiting");
-		var json = JsonConvert.DeserializeObject<TransferOldResultContext>(result);
+		var json = JsonConvert.DeserializeObject<TransferOldResultContext>(result) ?? new TransferOldResultContext { code = -1 };
 		if (json.code == 0)
 		{
 			TransferCodeText.text = json.transfer_code;

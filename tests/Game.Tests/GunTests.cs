@@ -301,6 +301,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASpecialSkillsEffectThatHappensAgainLastsFromTheLastTime()
+        {
+            // a buff added again after the last one of its kind was removed, before the next update
+            var buffs = new Assets.Code.Core.Buff.BuffHelper();
+            buffs.AddBuff(new Assets.Code.Core.Buff.BuffItem { Type = "DoubleCoinBuff", MaxDuration = 10 });
+            buffs.UpdateBuffList(0.1f);
+            buffs.RemoveBuff("DoubleCoinBuff");
+            var again = new Assets.Code.Core.Buff.BuffItem { Type = "DoubleCoinBuff", MaxDuration = 10 };
+            var on = false;
+            again.OnAddCallback += b => on = true;
+            again.OnRemoveCallback += b => on = false;
+            buffs.AddBuff(again);
+            buffs.UpdateBuffList(0.1f);
+            Assert.True(on);
+
+            // a skill's prompt shown again before its time is over
+            PlayWith(1001);
+            GameController.Instance.MyGameViewer.OnSpecialEvent(Assets.Code.Gun.SpecialSkill.SpecialSkillBase.Type.OneShotKill, 3);
+            Host.Frames(60);
+            GameController.Instance.MyGameViewer.OnSpecialEvent(Assets.Code.Gun.SpecialSkill.SpecialSkillBase.Type.OneShotKill, 3);
+            Host.Frames(60);
+            Assert.NotEmpty(Object.FindObjectsOfType<SpecialSkillItemController>());
+            Host.Frames(40);
+            Assert.Empty(Object.FindObjectsOfType<SpecialSkillItemController>());
+        }
+
+        [Fact]
         public void TheRiflesCombosAddAmmo()
         {
             PlayWith(1002);

@@ -46,6 +46,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASaveTheGameCannotFullyReadStillLoads()
+        {
+            // a saved daily task whose template is gone
+            var persistent = Host.Boot("SplashWindow");
+            GameSettings.Load();
+            var tasks = GameSettings.Instance.PlayerSaveData.MyDailyTaskManager.TaskDictionary;
+            tasks.Add(999, tasks.Values.First());
+            Engine.Quit();
+            Host.Boot("SplashWindow", persistent);
+            GameSettings.Load();
+            Assert.Equal(4, GameSettings.Instance.PlayerSaveData.MyDailyTaskManager.TaskDictionary.Count);
+
+            // the save and its backup both broken: the game starts on a new save
+            File.WriteAllText(FileHelper.CombinePersistPath(GameSettings.SaveFileName), "broken");
+            File.WriteAllText(FileHelper.CombinePersistPath(GameSettings.SaveFileName + "_backup"), "broken");
+            Host.StartGame(persistent);
+            Assert.Equal(4, GameSettings.Instance.PlayerSaveData.MyDailyTaskManager.TaskDictionary.Count);
+        }
+
+        [Fact]
         public void TheSaveFileIsEncryptedAndReadBack()
         {
             Host.Boot("SplashWindow");

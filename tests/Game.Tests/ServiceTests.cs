@@ -109,6 +109,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WhenTheServerFailsTheRedeemAndTheTransferSaySo()
+        {
+            _server.StartGame();
+            GameSettings.RedeemUrl = GameSettings.TransferUploadUrl = GameSettings.TransferDownloadUrl = _server.Url + "/missing";
+            Host.Click("UIRoot/BottomCanvas/Setting", 30);
+            Redeem("WELCOME");
+            Host.FramesUntilAnswered(() => Toast() == "未知错误", "no prompt for a failed redeem");
+
+            Host.Click("UIRoot/Setting/TransferButton", 30);
+            Host.Click("UIRoot/TransferWindow/OldButtonPanel/OldButton");
+            Host.FramesUntilAnswered(() => Host.Text("UIRoot/TransferWindow/OldAccount/TransferCode") == "Error [-1]", "no error for a failed upload");
+            Host.Click("UIRoot/TransferWindow/BackButton");
+            Host.Click("UIRoot/Setting/TransferButton", 30);
+            Host.Click("UIRoot/TransferWindow/NewButtonPanel/NewButton");
+            Host.Type("UIRoot/TransferWindow/NewAccount/InputCode", "123456");
+            Host.Click("UIRoot/TransferWindow/NewAccount/TransferButton", 1);
+            Host.FramesUntilAnswered(() => Toast() == "Transfer failed: network error", "no prompt for a failed download");
+        }
+
+        [Fact]
         public void TheRankWindowShowsTheBoardAndThePlayersOwnRankAndName()
         {
             _server.StartGame();
@@ -141,6 +161,9 @@ namespace Game.Tests
             Host.Click("UIRoot/RankWindow/Modes/Classic");
             Host.FramesUntilAnswered(() => Host.Find("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#1/Name") != null
                 && Host.Text("UIRoot/RankWindow/RankList/Content/RankItem(Clone)#1/Name") == "Sharpshooter", "the board does not show the new name");
+            // a name of characters that names cannot hold is an empty one
+            Host.Type("UIRoot/RankWindow/NameField", "/");
+            Assert.StartsWith("Sharpshooter-", Data.MyRecordData.UserName);
         }
 
         [Fact]

@@ -56,6 +56,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheOneBloodTimeIsCountedOncePerSecond()
+        {
+            Host.StartGame();
+            Host.Tap("Mode1");
+            Host.FramesUntil(() => GameController.Instance.State == GameState.Running, "mode 1 did not start");
+            var seconds = 0;
+            GlobalNofitier.Instance.OnEvent += (e, args) => seconds += e == GlobalEvent.DailyClassicOneBloodTimeEvent ? 1 : 0;
+            var player = GameController.Instance.ViewWrapper.MyGameModel.PlayerModel;
+            player.Damage(player.CurrentHp - 1);
+            Host.Frames(100);
+            Assert.Equal(3, seconds);
+        }
+
+        [Fact]
         public void AnAchievementIsReachedByItsEventAndRecorded()
         {
             Host.StartGame();

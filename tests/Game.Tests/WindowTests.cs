@@ -128,6 +128,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSkillLevelShowsTheGunsStillNeededForTheTopLevel()
+        {
+            var persistent = Host.StartGame();
+            for (var id = 1002; Data.ProductData.OwnedCount < 6; id++) Data.ProductData.UnlockItem(id);
+            GameSettings.Save();
+            Host.StartGame(persistent);
+            Host.Click("UIRoot/BottomCanvas/Skills", 30);
+            Assert.Equal(0f, Host.Find("UIRoot/SkillCollection/LevelUnlock").GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Host.Click("UIRoot/SkillCollection/LevelUnlock");
+            Assert.Equal("需要解锁2把枪后升级!", Toast());
+        }
+
+        [Fact]
         public void TheLoginGiftIsReceivedOncePerDay()
         {
             Host.StartGame();

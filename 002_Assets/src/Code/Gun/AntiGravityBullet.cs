@@ -27,6 +27,8 @@ namespace Code.Gun
             controller.BulletData = this;
             controller.LifeTime = 5f;
             controller.Destination = destination;
+            controller.Direction = destination.normalized;
+            controller.InitForSpawn();
         }
 
         public override void Hit(Vector3 worldPos)

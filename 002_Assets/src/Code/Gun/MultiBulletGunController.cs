@@ -31,7 +31,7 @@ namespace Code.Gun
             DisableIndicators();
             for (int i = 0; i < BulletTemplateData.Attribute[Code.Gun.Bullet.BulletAttribute.AmmunitionCost]; i++)
             {
-                var policy = base.FireBullet(bestPos);
+                var policy = base.FireBullet(bestPos, target);
                 if (RealShotPosition == null) continue;
                 
                 var indicator = _realPositionGameObjects[i];

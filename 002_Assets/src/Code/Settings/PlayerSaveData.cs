@@ -151,7 +151,14 @@ namespace Code.Settings
 					Logger.Log("Load backup file");
 					if (File.Exists(FileHelper.CombinePersistPath(backUpPath)))
 					{
-						JsonConvert.PopulateObject(FileHelper.ReadFileInPersistentOrDefault(backUpPath, true), this);
+						try
+						{
+							JsonConvert.PopulateObject(FileHelper.ReadFileInPersistentOrDefault(backUpPath, true), this);
+						}
+						catch (System.Exception e)
+						{
+							Logger.LogErrorFormat("Load backup file fail, error={0}", e);
+						}
 					}
 				}
 			}

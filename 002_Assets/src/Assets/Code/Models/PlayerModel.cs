@@ -216,7 +216,7 @@ namespace Assets.Code.Models
 
         public void AddExp(int num)
         {
-            if (!_currentLevelData.IsUnlock)
+            if (_currentLevelData != null && !_currentLevelData.IsUnlock)
             {
                 return;
             }

@@ -189,11 +189,15 @@ namespace Assets.Code.Settings
 
         public override void AfterLoaded()
         {
-            if (AccessDateDict.Count == 0)
+            if (AccessDateDict.Count < Enum.GetValues(typeof(RefreshDateType)).Length)
             {
                 var types = Enum.GetValues(typeof(RefreshDateType));
                 foreach (RefreshDateType type in types)
                 {
+                    if (AccessDateDict.ContainsKey(type))
+                    {
+                        continue;
+                    }
                     RefreshDate refreshDate = new RefreshDate()
                     {
                         RefreshDateTime = DateTime.Now

@@ -36,6 +36,7 @@ namespace Code.Gun.Bullet
             }
 
 			var r = Physics.RaycastAll(bornPosition, direction, distance, _mask);
+			System.Array.Sort(r, (a, b) => a.distance.CompareTo(b.distance));
             if (r.Length == 0)
 		    {
 		        ch.SetStartChain(Gun.GunViewer.MuzzleFlashPosition.gameObject);

@@ -45,6 +45,11 @@ namespace Assets.Code.Core.Buff
             {
                 foreach (var c in _addList)
                 {
+                    BuffItem removed;
+                    if (_buffList.TryGetValue(c.Type, out removed) && _removeList.Remove(removed))
+                    {
+                        _buffList.Remove(c.Type);
+                    }
                     if (_buffList.ContainsKey(c.Type))
                     {
                         UpdateBuff(c.Type, c);

@@ -86,7 +86,7 @@ namespace Assets.Code.Models.Task
 
             var validList = TemplateDataManager.TaskInfoTemplateManager.GetByTaskType(TaskType.DailyTask);
 
-            if (validList.Count > DailyTaskNum)
+            if (validList.Count > 0)
             {
                 MyUtils.Shuffle(validList);
                 int count = 0;
@@ -270,6 +270,10 @@ namespace Assets.Code.Models.Task
                 {
                     Logger.LogFormat("read task from data, id={0}", key.Key);
                     var taskInfo = TemplateDataManager.TaskInfoTemplateManager.GetByTaskId(key.Key);
+                    if (taskInfo == null)
+                    {
+                        continue;
+                    }
                     var task = AddTask(taskInfo, true);
                     task.Copy(key.Value);
                 }

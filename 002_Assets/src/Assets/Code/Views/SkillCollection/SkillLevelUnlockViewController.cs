@@ -34,7 +34,7 @@ namespace Assets.Code.Views.SkillCollection
             }
             this._currentLevel = level;
             this.CurrentLevelText.text = this._currentLevel.Level.ToString();
-            if (this._currentLevel.NextLevel == null)
+            if (this._currentLevel.NextLevel == null && this._currentLevel.IsUnlock)
             {
                 this.Progress.fillAmount = 1;
             }
@@ -48,7 +48,7 @@ namespace Assets.Code.Views.SkillCollection
         {
             
             var message = "当前已到最高级别!";
-            if (this._currentLevel.NextLevel != null)
+            if (this._currentLevel.NextLevel != null || !this._currentLevel.IsUnlock)
             {
                 message = string.Format("需要解锁{0}把枪后升级!", this._currentLevel.UnlockValue - GameSettings.Instance.PlayerSaveData.ProductData.OwnedCount);
             }
