@@ -58,7 +58,10 @@ public class AmmoController : ProgressItemBase
 
         GameController.Instance.ViewWrapper.MyGameModel.OnGunReplaced -= MyGameModel_OnGunReplaced;
 
-        GameController.Instance.ViewWrapper.CurrentGun.OnStateChangeEvent -= CurrentGun_OnStateChangeEvent;
+        if (GameController.Instance.ViewWrapper.CurrentGun != null)
+        {
+            GameController.Instance.ViewWrapper.CurrentGun.OnStateChangeEvent -= CurrentGun_OnStateChangeEvent;
+        }
     }
 
     private void MyGameModel_OnPlayerModelChanged(PlayerModel obj)

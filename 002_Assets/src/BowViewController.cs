@@ -23,7 +23,7 @@ public class BowViewController : GunViewController
         }
         set
         {
-            if (_itemModel != null)
+            if (value != null)
             {
                 _itemModel = value;
                 if (_gunItem != null)

@@ -255,7 +255,7 @@ public class GameController : MonoBehaviour
         }
         TimeScaleType = TimeScaleType.None;
         _slowTimeLeft = 0f;
-        if (State != GameState.Pause)
+        if (State != GameState.Pause && State != GameState.Reborn)
         {
             Time.timeScale = 1f;
         }
@@ -307,7 +307,7 @@ public class GameController : MonoBehaviour
             OnBackKey();
         }
 
-        if (TimeScaleType != TimeScaleType.None && State != GameState.Pause)
+        if (TimeScaleType != TimeScaleType.None && State != GameState.Pause && State != GameState.Reborn)
         {
             _slowTimeLeft -= Time.unscaledDeltaTime;
             if (_slowTimeLeft <= 0f)

@@ -66,7 +66,7 @@ public class GameViewController : ProgressItemBase
     protected HittedController _hitObject;
     protected float _currentShakeTime;
     protected bool _isFinish;
-    protected Color _highscoreColor = new Color(255f, 216, 0f);
+    protected Color _highscoreColor = new Color(1f, 216 / 255f, 0f);
     private GlobalEventArgs _args = new GlobalEventArgs();
     public GameModel MyGameModel;
 
@@ -702,7 +702,7 @@ public class GameViewController : ProgressItemBase
         }
         doubleShotObj.position = _lastComboPosition;
         doubleShotObj.SetParent(RootCanvas.transform);
-        doubleShotObj.localScale = DoubleShotTextPrefab.transform.localScale;
+        doubleShotObj.localScale = CombosComboTextPrefab.transform.localScale;
         var text = doubleShotObj.GetComponent<ComboViewController>();
         if (text != null)
         {

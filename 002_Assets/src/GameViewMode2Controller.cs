@@ -52,10 +52,10 @@ public class GameViewMode2Controller : GameViewController
         AccelerometerManager.Instance.OnShakeEvent += OnReload;
         UiPosition.Instance.RandomGunIndicator = SwitchGunButton.gameObject;
         _originSlot = GameSettings.Instance.PlayerSaveData.EquipmentData.Weapon1;
+        _furiousEffects = FuriousEffect.GetComponentsInChildren<ParticleSystem>().ToList();
         OnFurious(LevelController.Instance.CurrentLevel.FuriouSpecialEffect.IsOn);
         OnFreeze(LevelController.Instance.CurrentLevel.IceEffect.IsOn);
         OnDouble(LevelController.Instance.CurrentLevel.DoubleScoreEffect.IsOn);
-        _furiousEffects = FuriousEffect.GetComponentsInChildren<ParticleSystem>().ToList();
         ShowBattleUI();
         UnregisterProgress();
     }
@@ -181,6 +181,7 @@ public class GameViewMode2Controller : GameViewController
         }
         if (isOn)
         {
+            SoundManager.Instance.PlaySingleSfxOneShot(EnterFuriousClip);
             GlobalNofitier.Instance.Send(GlobalEvent.DailyArcadeFeverEvent, new GlobalEventArgs()
             {
                 Arg0 = (int)GameController.Instance.LevelType
@@ -192,10 +193,6 @@ public class GameViewMode2Controller : GameViewController
     {
         IceEffect.SetActive(isOn);
         TimeText.color = isOn ? _blueColor : Color.white;
-        if (isOn)
-        {
-            SoundManager.Instance.PlaySingleSfxOneShot(EnterFuriousClip);
-        }
     }
 
     private void OnDouble(bool isOn)

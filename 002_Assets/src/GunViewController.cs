@@ -45,7 +45,7 @@ using UnityEngine;
             get { return _itemModel; }
             set
             {
-                if (_itemModel != null)
+                if (value != null)
                 {
                     _itemModel = value;
                     if (_gunItem != null)

@@ -36,6 +36,7 @@ public class LockButtonStatus : MonoBehaviour
         if (isLock)
         {
             StateImage.sprite = _lockPrefab.sprite;
+            StateImage.enabled = true;
         }
         else
         {

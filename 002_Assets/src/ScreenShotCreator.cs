@@ -14,6 +14,8 @@ public class ScreenShotCreator : MonoBehaviour
     public Text Title;
     public Text TotalScore;
 
+    private Texture2D _picture;
+
     /// <summary>
     /// Takes the picture at the end of the frame, when everything is drawn, and puts it on the Image
     /// (shown when showImage); then calls back. The engine stand-in draws nothing: the picture is blank.
@@ -22,9 +24,13 @@ public class ScreenShotCreator : MonoBehaviour
     {
         yield return new WaitForEndOfFrame();
 
-        var picture = new Texture2D(Screen.width, Screen.height);
-        picture.name = ShotCamera == null ? "Screen" : ShotCamera.name;
-        Image.texture = picture;
+        if (_picture != null)
+        {
+            Destroy(_picture);
+        }
+        _picture = new Texture2D(Screen.width, Screen.height);
+        _picture.name = ShotCamera == null ? "Screen" : ShotCamera.name;
+        Image.texture = _picture;
         if (showImage)
         {
             Image.gameObject.SetActive(true);

@@ -157,7 +157,13 @@ namespace Game.Tests
             Play("Mode1");
             KeepShooting(() => Player.Score > 60, "no score");
             Host.FramesUntil(() => Host.Find("UIRoot/BattleUI/RebornCanvas") != null, "no reborn offered");
-            Host.Click("UIRoot/BattleUI/RebornCanvas/RebornWithAdsButton", 150);
+            // an ice slow time that runs out while the game waits to go on after the reborn keeps it still
+            GameController.Instance.ChangeTimeScale(0.5f, 2f, Assets.Code.Models.TimeScaleType.All);
+            Host.Click("UIRoot/BattleUI/RebornCanvas/RebornWithAdsButton", 1);
+            Host.FramesUntil(() => GameController.Instance.State == GameState.Reborn, "no reborn");
+            Host.Frames(75);
+            Assert.Equal(0f, Time.timeScale);
+            Host.Frames(75);
             Assert.Equal(GameState.Running, GameController.Instance.State);
             Assert.Equal(Player.MaxHp, Player.CurrentHp);
 

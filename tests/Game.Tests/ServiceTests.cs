@@ -87,6 +87,9 @@ namespace Game.Tests
         {
             _server.StartGame();
             Data.Inventory.Add(ItemId.Gold, 777);
+            // a save last refreshed yesterday gets the day's refresh on the new device
+            Data.MyRefreshDateData.LastRefreshTime = DateTime.Now.AddDays(-1);
+            Data.MyRefreshDateData.CoinRebornLeftCount = 0;
             GameSettings.Save();
             Host.Click("UIRoot/BottomCanvas/Setting", 30);
             Host.Click("UIRoot/Setting/TransferButton", 30);
@@ -105,6 +108,7 @@ namespace Game.Tests
             Host.Type("UIRoot/TransferWindow/NewAccount/InputCode", code);
             Host.Click("UIRoot/TransferWindow/NewAccount/TransferButton", 1);
             Host.FramesUntilAnswered(() => Data.Inventory.GetNum(ItemId.Gold) == 777, "the save was not carried over");
+            Assert.Equal((int)GameConfig.Instance.MaxCoinRebornLeftCount, Data.MyRefreshDateData.CoinRebornLeftCount);
             Host.FramesUntilAnswered(() => Host.Find("SplashCanvas") != null, "the game did not restart");
         }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Code.Gun
 {
-    public class AntiGravityBullet : Bullet
+    public class AntiGravityBullet : global::Gun.Bullet
     {
         private static GameObject BulletPrefab;
         private static GameObject FieldPrefab;

@@ -39,6 +39,7 @@ namespace Code.Gun
                 indicator.transform.position = policy;
             }
             
+            CancelInvoke("DisableIndicators");
             Invoke("DisableIndicators", 2f);
             
             return bestPos;

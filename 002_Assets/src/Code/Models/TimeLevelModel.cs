@@ -176,7 +176,7 @@ namespace Code.Models
 
             var leftItemNum = MaxItemCountInScene - _currentItemNum;
 
-            if (leftItemNum == 0)
+            if (leftItemNum <= 0)
             {
                 return;
             }
@@ -194,6 +194,11 @@ namespace Code.Models
             generateInfo.Data.MaxBurst = 3;
 
             _throwNum = UnityEngine.Random.Range(config.MinNum, config.MaxNum + 1);
+
+            if (_throwNum > leftItemNum)
+            {
+                _throwNum = leftItemNum;
+            }
 
             generateInfo.TotalCount = _throwNum;
 
@@ -251,7 +256,7 @@ namespace Code.Models
 
             var leftItemNum = MaxItemCountInScene - _currentItemNum;
 
-            if (leftItemNum == 0)
+            if (leftItemNum <= 0)
             {
                 return;
             }

@@ -73,6 +73,7 @@ namespace Code.Settings
 			_saveScheduled = false;
 			Instance.PlayerSaveData = new PlayerSaveData();
 			Instance.PlayerSaveData.Load(SaveFileName);
+			Instance._today = DateTime.MinValue;
 			Instance.CheckNewDay();
 			Save();
 		}

@@ -146,8 +146,9 @@ namespace Code.Settings
 				{
 					JsonConvert.PopulateObject(FileHelper.ReadFileInPersistentOrDefault(filePath, true), this);
 				}
-				catch(System.Exception)
+				catch(System.Exception loadError)
 				{
+					Logger.LogErrorFormat("Load file fail, error={0}", loadError);
 					Logger.Log("Load backup file");
 					if (File.Exists(FileHelper.CombinePersistPath(backUpPath)))
 					{

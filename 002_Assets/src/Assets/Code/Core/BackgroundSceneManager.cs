@@ -72,10 +72,11 @@ namespace Assets.Code.Core
                 && !SceneManager.GetSceneByName(_currentScene.SceneName).IsValid())
             {
                 WindowManager.Instance.OpenWindow("Waiting");
-                WindowManager.Instance.OpenWindow(_currentScene.SceneName, (obj) =>
+                var loadingScene = _currentScene;
+                WindowManager.Instance.OpenWindow(loadingScene.SceneName, (obj) =>
                     {
 
-                        SceneManager.SetActiveScene(SceneManager.GetSceneByName(_currentScene.SceneName));
+                        SceneManager.SetActiveScene(SceneManager.GetSceneByName(loadingScene.SceneName));
                         WindowManager.Instance.CloseWindow("Waiting");
                         if (!string.IsNullOrEmpty(prev))
                         {

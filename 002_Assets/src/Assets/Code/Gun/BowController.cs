@@ -90,6 +90,10 @@ namespace Assets.Code.Gun
 			if (GameConfig.Instance.AutoAimInDistance)
 			{
 				targetController = ItemGenerator.Instance.GetBestAim(newAimPosition);
+				if (targetController != null)
+				{
+					gunTargetPos = targetController.transform.position;
+				}
 			}
 
 			if (targetController == null && GameConfig.Instance.AutoAimAngle)

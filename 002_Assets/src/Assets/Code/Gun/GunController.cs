@@ -127,6 +127,7 @@ namespace Assets.Code.Gun
         private float _shootCd;
 
         private bool _autoShoot;
+        private Vector3 _fireAimOffset;
 
         /// <summary>
         /// 解决播放间隔太快的问题
@@ -451,30 +452,30 @@ namespace Assets.Code.Gun
                     RaycastHit? hit;
                     aimPos = AdvancedAim(shootPosition, out hit);
                 }
+            }
 
-                // 若为打空子弹导致CD未结束
-                if (GameController.Instance.State == GameState.Running &&
-                    clipSize <= 0)
+            // 若为打空子弹导致CD未结束
+            if (GameController.Instance.State == GameState.Running &&
+                clipSize <= 0)
+            {
+                // play sound effect
+                if (Time.time - _lastPlayTime >= 0.3f)
                 {
-                    // play sound effect
-                    if (Time.time - _lastPlayTime >= 0.3f)
+                    PlayOneShot(_dryFire);
+                    _lastPlayTime = Time.time;
+                    IsLastFireShake = false;
+
+                    var emController = EmotionController.Instance;
+                    if(emController != null)
                     {
-                        PlayOneShot(_dryFire);
-                        _lastPlayTime = Time.time;
-                        IsLastFireShake = false;
-
-                        var emController = EmotionController.Instance;
-                        if(emController != null)
-                        {
-                            emController.Play(EmotionController.EmotionType.NoBullet, 1f);
-                        }
+                        emController.Play(EmotionController.EmotionType.NoBullet, 1f);
                     }
-
-                    GunSightController.MovePosition(aimPos);
-                    GunViewer.PlayFireAt(aimPos, _currentAttribute, false);
-
-                    return;
                 }
+
+                GunSightController.MovePosition(aimPos);
+                GunViewer.PlayFireAt(aimPos, _currentAttribute, false);
+
+                return;
             }
 
             _shootCd = _shootInterval;
@@ -704,7 +705,7 @@ namespace Assets.Code.Gun
         {
             if (AlwaysFire || (_autoShoot && _fire && State == GunState.Ready))
             {
-                Shoot(AimPosition);
+                Shoot(AimPosition, _fireAimOffset, null);
             }
             
             if (_currentShakeTime > 0)
@@ -773,6 +774,7 @@ namespace Assets.Code.Gun
         public virtual void StartFire(Vector3 aimOffset, Action beforeShakeCallback = null)
         {
             _fire = true;
+            _fireAimOffset = aimOffset;
             GunViewer.BeginFire();
 
             GunSightController.SetVisible(true);
@@ -822,7 +824,7 @@ namespace Assets.Code.Gun
         {
             if (AlwaysFire || (_fire && _autoShoot))
             {
-                Shoot(AimPosition);
+                Shoot(AimPosition, _fireAimOffset, null);
             }
         }
 
@@ -961,7 +963,7 @@ namespace Assets.Code.Gun
             {
                 int trueCost = Mathf.Min(passCost,_playerModel.CurrentAttribute[PlayerAttribute.AmmunitionCount]);
                 int trueAdded = trueCost / _bulletTemplateData.Attribute[BulletAttribute.AmmunitionCost];
-                if(trueAdded == 0 && _playerModel.CurrentAttribute[PlayerAttribute.AmmunitionCount] > 0)
+                if(trueAdded == 0 && passableCount > 0 && _playerModel.CurrentAttribute[PlayerAttribute.AmmunitionCount] > 0)
                 {
                     _playerModel.CurrentAttribute[PlayerAttribute.AmmunitionCount] = Mathf.Max(_playerModel.CurrentAttribute[PlayerAttribute.AmmunitionCount], _bulletTemplateData.Attribute[BulletAttribute.AmmunitionCost]);
                     trueAdded = 1;    

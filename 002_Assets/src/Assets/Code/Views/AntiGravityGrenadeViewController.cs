@@ -33,7 +33,7 @@ namespace Assets.Code.Views
             o.transform.localScale = Vector3.one;
             o.transform.position = transform.position;
 
-            var num = Random.Range(MinHoleNum, MaxHoleNum);
+            var num = Random.Range(MinHoleNum, MaxHoleNum + 1);
 
             var yMin = ItemGenerator.Instance.GroundHeight;
             //幸运礼包和聚能陀螺不应该出现在桌面一上  

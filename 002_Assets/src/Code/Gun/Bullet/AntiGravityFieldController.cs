@@ -174,7 +174,7 @@ namespace Code.Gun.Bullet
             }
             
             var body = hitRoot.GetComponent<Rigidbody>();
-            body.useGravity = true;
+            BodyLeave(body);
         }
     }
 }

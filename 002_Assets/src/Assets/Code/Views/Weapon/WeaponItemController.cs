@@ -45,7 +45,7 @@ public class WeaponItemController : MonoBehaviour {
     private bool _lastRewardState;
 
     #region 按钮颜色
-    public static Color LightYellowColor = new Color(255, 204, 0);
+    public static Color LightYellowColor = new Color(1f, 204 / 255f, 0);
     #endregion
     private AsyncActionManager _asyncManager = new AsyncActionManager();
 
