@@ -16,7 +16,7 @@ public class Logger
 
     public static void Log(object message, Object context = null)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Debug)
+        if (EnableLog && Level <= LogLevel.Debug)
         {
             Debug.Log(message, context);
         }
@@ -24,7 +24,7 @@ public class Logger
 
     public static void LogError(object message, Object context = null)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Error)
+        if (EnableLog && Level <= LogLevel.Error)
         {
             Debug.LogError(message, context);
         }
@@ -32,7 +32,7 @@ public class Logger
 
     public static void LogWarning(object message, Object context = null)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Warning)
+        if (EnableLog && Level <= LogLevel.Warning)
         {
             Debug.LogWarning(message, context);
         }
@@ -40,7 +40,7 @@ public class Logger
 
     public static void LogFormat(string message, params object[] context)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Debug)
+        if (EnableLog && Level <= LogLevel.Debug)
         {
             Debug.LogFormat(message, context);
         }
@@ -48,7 +48,7 @@ public class Logger
 
     public static void LogInfoFormat(string message, params object[] context)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Info)
+        if (EnableLog && Level <= LogLevel.Info)
         {
             Debug.LogFormat(message, context);
         }
@@ -56,7 +56,7 @@ public class Logger
 
     public static void LogErrorFormat(string format, params object[] context)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Error)
+        if (EnableLog && Level <= LogLevel.Error)
         {
             Debug.LogErrorFormat(format, context);
         }
@@ -64,7 +64,7 @@ public class Logger
 
     public static void LogWarningFormat(string format, params object[] context)
     {
-        if (EnableLog && (int)Level <= (int)LogLevel.Warning)
+        if (EnableLog && Level <= LogLevel.Warning)
         {
             Debug.LogWarningFormat(format, context);
         }
