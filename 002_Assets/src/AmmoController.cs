@@ -226,8 +226,8 @@ public class AmmoController : ProgressItemBase
         var currentGun = GameController.Instance.ViewWrapper.CurrentGun;
         if (currentGun != null && currentGun.BulletTemplateData != null)
         {
-            var bulletLeft = currentGun.BulletTemplateData.Attribute[Code.Gun.Bullet.BulletAttribute.AmmunitionCost];
-            newMax = max / bulletLeft + (max % bulletLeft > 0 ? 1 : 0);
+            var ammoCost = currentGun.BulletTemplateData.Attribute[Code.Gun.Bullet.BulletAttribute.AmmunitionCost];
+            newMax = max / ammoCost + (max % ammoCost > 0 ? 1 : 0);
         }
         return newMax;
     }

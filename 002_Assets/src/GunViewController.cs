@@ -141,7 +141,7 @@ using UnityEngine;
                     FireEffect2.Play();
                 }
                 int randomRotation = 15;
-                var recoil = Quaternion.Euler(Random.Range(-randomRotation, randomRotation), Random.Range(-randomRotation, randomRotation), Random.Range(-randomRotation, randomRotation)); ;
+                var recoil = Quaternion.Euler(Random.Range(-randomRotation, randomRotation), Random.Range(-randomRotation, randomRotation), Random.Range(-randomRotation, randomRotation));
 
                 BackForce += -(recoil * Vector3.forward * (int)attribute[GunAttribute.Recoil] / GameConfig.Instance.RecoilPerForce);
                 if (BackForce.z < -0.5f)

@@ -31,12 +31,12 @@ namespace Code.Gun
             DisableIndicators();
             for (int i = 0; i < BulletTemplateData.Attribute[Code.Gun.Bullet.BulletAttribute.AmmunitionCost]; i++)
             {
-                var policy = base.FireBullet(bestPos, target);
+                var aimPos = base.FireBullet(bestPos, target);
                 if (RealShotPosition == null) continue;
                 
                 var indicator = _realPositionGameObjects[i];
                 indicator.SetActive(true);
-                indicator.transform.position = policy;
+                indicator.transform.position = aimPos;
             }
             
             CancelInvoke("DisableIndicators");

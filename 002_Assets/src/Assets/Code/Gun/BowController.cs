@@ -121,11 +121,11 @@ namespace Assets.Code.Gun
 			}
 			
 			var attribute = Data.Attribute;
-			float drawTime = Mathf.Clamp(DrawTimeS*1000 / attribute[GunAttribute.BowFullTimeMs]*attribute[GunAttribute.BowMaxDrawLength],attribute[GunAttribute.BowMinDrawLength],attribute[GunAttribute.BowMaxDrawLength]);
+			float drawLength = Mathf.Clamp(DrawTimeS*1000 / attribute[GunAttribute.BowFullTimeMs]*attribute[GunAttribute.BowMaxDrawLength],attribute[GunAttribute.BowMinDrawLength],attribute[GunAttribute.BowMaxDrawLength]);
 			
 			//DrawTimeS越大，冲击力越大
 			//Recoil摔落后坐力
-			float randomCameraChangeMax = Mathf.Min(_currentAttribute[GunAttribute.Recoil]*GameConfig.Instance.CameraShakeStrengthPerRecoil * drawTime/attribute[GunAttribute.BowMaxDrawLength], 0.3f);
+			float randomCameraChangeMax = Mathf.Min(_currentAttribute[GunAttribute.Recoil]*GameConfig.Instance.CameraShakeStrengthPerRecoil * drawLength/attribute[GunAttribute.BowMaxDrawLength], 0.3f);
 			        
 			var shake = ProCamera2DShake.Instance;
 			shake.Shake (ScreenShakeDuration, Vector2.one * randomCameraChangeMax, vibrato: 7, randomness: .1f,rotation:_shakeRotation,rotationStrength:.045f);
@@ -136,8 +136,8 @@ namespace Assets.Code.Gun
 			Arrow.Arrow bullet = new Arrow.Arrow(_bulletTemplateData, this);
 
 			float totalSpread = (_accuracyInfo.GetTotalSpread()*GunController.UnitPerSpread);
-			Vector3 shootDir = GunViewer.FireEffect.transform.position;
-			Vector3 fireAimDir = bestPos-shootDir;
+			Vector3 gunFirePos = GunViewer.FireEffect.transform.position;
+			Vector3 fireAimDir = bestPos-gunFirePos;
 			if (GameConfig.Instance.PredictAim
 			    && target!=null)
 			{
@@ -152,7 +152,7 @@ namespace Assets.Code.Gun
 					offset = Physics.gravity / 2f * timeS *timeS;
 				}
 				Vector3 predictPosition = target.velocity * timeS + offset + target.position ;
-				fireAimDir = predictPosition - shootDir;
+				fireAimDir = predictPosition - gunFirePos;
 			}
 			
 			float rotationDeg = (totalSpread/GameConfig.Instance.AnglePerAccuracy) * Mathf.Rad2Deg;
@@ -160,7 +160,7 @@ namespace Assets.Code.Gun
 			fireAimDir = offsetRot * fireAimDir;
 
 			bullet.Data.Attribute[BulletAttribute.Speed] = (int) (CalcArrowSpeed(Data, _bulletTemplateData,DrawTimeS,ArrowSpeedFactor) * 100f);
-			bullet.Fire(shootDir, fireAimDir);
+			bullet.Fire(gunFirePos, fireAimDir);
 			HitObjectCount += bullet.HitCount;
 
 			GunViewer.OnBulletFired(this);

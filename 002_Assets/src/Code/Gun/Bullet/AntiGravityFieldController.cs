@@ -65,9 +65,9 @@ namespace Code.Gun.Bullet
                     }
                     if (_destroyControllerList.Count>0)
                     {
-                        foreach (var rigidbody in _destroyControllerList)
+                        foreach (var hittedController in _destroyControllerList)
                         {
-                            _itemControllerSet.Remove(rigidbody);
+                            _itemControllerSet.Remove(hittedController);
                         }
                         _destroyControllerList.Clear();
                     }

@@ -295,7 +295,7 @@ namespace Code.Gun.Bullet
             if (body!=null)
             {
                 Vector3 position = transform.position;
-                bool canFit = false;
+                bool needDestroy = false;
                 
                 if (GameController.Instance.State != GameState.Running)
                 {
@@ -306,7 +306,7 @@ namespace Code.Gun.Bullet
                     }
                 }
 
-                BulletData.HitBody(body, position, out canFit);
+                BulletData.HitBody(body, position, out needDestroy);
 
             }
             

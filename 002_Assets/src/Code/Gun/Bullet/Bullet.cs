@@ -337,10 +337,10 @@ namespace Code.Gun.Bullet
 			if (Gun != null)
 			{
 				velocityV2 = (body.position - Gun.transform.position).normalized;
-				var angle = MyUtils.SignAngleBetweenVector2(Vector2.up, velocityV2) + Random.Range(-10f, RandomAngle);
-				if(angle < -30 || angle > 30)
+				var angle = MyUtils.SignAngleBetweenVector2(Vector2.up, velocityV2) + Random.Range(-RandomAngle, RandomAngle);
+				if(angle < -MaxAngle || angle > MaxAngle)
 				{
-					angle = Mathf.Clamp(angle, -30, 30);
+					angle = Mathf.Clamp(angle, -MaxAngle, MaxAngle);
 				}
 				velocityV2 =Vector2.up.Rotate(-angle);
 			}

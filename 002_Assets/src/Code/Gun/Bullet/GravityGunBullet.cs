@@ -10,15 +10,15 @@ namespace Code.Gun.Bullet
 
 	public class GravityGunBullet : Bullet
 	{
-		public static GameObject BulletPrefab1;
-		public static GameObject BulletPrefab2;
+		public static GameObject GravityGunBulletPrefab;
+		public static GameObject DarkEnergyGravityGunBulletPrefab;
 		public bool IsAdvancedGravityGun;
 		public GravityGunBullet(BulletTemplateData data, Assets.Code.Gun.GunController gun = null) : base(data, gun)
 		{
-			if (BulletPrefab1 == null)
+			if (GravityGunBulletPrefab == null)
 			{
-				BulletPrefab1 = ResourceCache.Load<GameObject>("Prefabs/BulletPrefabs/GravityGunBullet");
-				BulletPrefab2 = ResourceCache.Load<GameObject>("Prefabs/BulletPrefabs/DarkEnergyGravityGunBullet");
+				GravityGunBulletPrefab = ResourceCache.Load<GameObject>("Prefabs/BulletPrefabs/GravityGunBullet");
+				DarkEnergyGravityGunBulletPrefab = ResourceCache.Load<GameObject>("Prefabs/BulletPrefabs/DarkEnergyGravityGunBullet");
 			}
 		}
 
@@ -26,9 +26,9 @@ namespace Code.Gun.Bullet
 		{
 			if (Data.Type == BulletType.GravityGunBullet)
 			{
-				return BulletPrefab1;
+				return GravityGunBulletPrefab;
 			}
-			return BulletPrefab2;
+			return DarkEnergyGravityGunBulletPrefab;
 		}
 
 		public override int Damage(HittedController controller, Vector3 hitPoint)

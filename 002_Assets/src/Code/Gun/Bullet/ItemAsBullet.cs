@@ -117,8 +117,8 @@ namespace Code.Gun.Bullet
 		{
 			var attr = GameController.Instance.ViewWrapper.MyGameModel.PlayerModel.TotalAttribute;
 			var damage = BulletData.Attribute[BulletAttribute.Damage] + Random.Range(0, BulletData.Attribute[BulletAttribute.DamageRandomRange]);
-			var baseDamagq = (int)(damage * (1 + attr.GetPercentValue(PlayerAttribute.BulletDamagePercent)));
-			var selfDamage = baseDamagq;
+			var baseDamage = (int)(damage * (1 + attr.GetPercentValue(PlayerAttribute.BulletDamagePercent)));
+			var selfDamage = baseDamage;
 			if (collider.gameObject.layer == LayerMask.NameToLayer("Wall"))
 			{
 				if (_lastHitWallTime <= 0)
@@ -134,7 +134,7 @@ namespace Code.Gun.Bullet
 			}
 
 			var target = body.GetComponent<HittedController>();
-			var finalDamage = baseDamagq;
+			var finalDamage = baseDamage;
 			if (_controller != null)
 			{
 				finalDamage += (int)((_controller.MaxHp)/3);

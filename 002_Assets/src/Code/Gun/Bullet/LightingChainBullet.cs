@@ -48,12 +48,12 @@ namespace Code.Gun.Bullet
 			{
 				ch.SetStartChain(Gun.GunViewer.MuzzleFlashPosition.gameObject);
 				RaycastHit? hit = null;
-				var index = LayerMask.NameToLayer("Wall");
+				var wallLayer = LayerMask.NameToLayer("Wall");
 				bool found = false;
 				foreach (var raycastHit in r)
 				{
 					hit = raycastHit;
-					if (raycastHit.transform.gameObject.layer != index && raycastHit.rigidbody != null)
+					if (raycastHit.transform.gameObject.layer != wallLayer && raycastHit.rigidbody != null)
 					{
 						found = true;
 						break;

@@ -101,14 +101,14 @@ namespace Assets.Code.Gun.Arrow
                 return;
             }
 
-            var litableImpuse = Velocity.magnitude * _body.mass;
+            var impulse = Velocity.magnitude * _body.mass;
             var angle = Vector3.Angle(Velocity, collision.contacts[0].normal);
             var angle2 = Vector3.Angle(Velocity, collision.impulse);
             var relativeHitPoint = transform.InverseTransformPoint(collision.contacts[0].point);
             
             Logger.LogFormat(
                 "on collision enter item {0}, impuls={1}, arrowspeed={2}, lastarrowspeed={6}, masscenter={3}, angle={4}, angle2={5}, rel vel={7}, contact point(rel to arrow)={8}",
-                root.gameObject.name, litableImpuse, _body.velocity, _body.centerOfMass, angle, angle2, _lastVelocity, collision.relativeVelocity.magnitude, relativeHitPoint);
+                root.gameObject.name, impulse, _body.velocity, _body.centerOfMass, angle, angle2, _lastVelocity, collision.relativeVelocity.magnitude, relativeHitPoint);
 
             Rigidbody hitedBody = null;
             if (root.gameObject.CompareTag("Item"))
@@ -166,14 +166,14 @@ namespace Assets.Code.Gun.Arrow
             Transform root = collider.transform.root;
             if (_penetratedObjects.Contains(root)) return;
      
-            var litableImpuse = Velocity.magnitude * _body.mass;
+            var impulse = Velocity.magnitude * _body.mass;
             var angle = Vector3.Angle(Velocity, collision.contacts[0].normal);
             var angle2 = Vector3.Angle(Velocity, collision.impulse);
             var relativeHitPoint = transform.InverseTransformPoint(collision.contacts[0].point);
             
             Logger.LogFormat(
                 "on collision enter item {0}, impuls={1}, arrowspeed={2}, lastarrowspeed={6}, masscenter={3}, angle={4}, angle2={5}, rel vel={7}, contact point(rel to arrow)={8}",
-                root.gameObject.name, litableImpuse, _body.velocity, _body.centerOfMass, angle, angle2, _lastVelocity, collision.relativeVelocity.magnitude, relativeHitPoint);
+                root.gameObject.name, impulse, _body.velocity, _body.centerOfMass, angle, angle2, _lastVelocity, collision.relativeVelocity.magnitude, relativeHitPoint);
 
 
             if (root.gameObject.CompareTag("Item"))
@@ -200,7 +200,7 @@ namespace Assets.Code.Gun.Arrow
                 }
                 else
                 {
-                    Logger.Log("Stick into object failed " + litableImpuse);
+                    Logger.Log("Stick into object failed " + impulse);
                 }
             }
 

@@ -13,7 +13,7 @@ namespace Assets.Code.Gun.SpecialSkill
 
         public override EventResult CheckEvent(GlobalEvent e, GlobalEventArgs args)
         {
-            if (e != GlobalEvent.BulletUseCountEvent || args.Arg1 == 4)
+            if (e != GlobalEvent.BulletUseCountEvent || args.Arg1 == (int)BulletType.GrenadeBullet)
                 return EventResult.NotConcern;
 
             if (!MyUtils.IsHappen(Probability))
