@@ -447,7 +447,7 @@ namespace Code.Models
         {
             for (var i = list.Count-1; i >= 0; i--)
             {
-                if (list[i].GetDropItemId() == 140)
+                if (list[i].GetDropItemId() == itemId)
                 {
                     list.RemoveAt(i);
                     break;

@@ -230,10 +230,10 @@ namespace Code.Models
                 return;
             }
             
-            var itemIdList = TemplateDataManager.DropManager.DropBoxSet.GetDropItemList(waveData.ItemDropBoxId,
+            var dropList = TemplateDataManager.DropManager.DropBoxSet.GetDropItemList(waveData.ItemDropBoxId,
                 DropItemBase.DropType.Weight);
 
-            if (itemIdList == null)
+            if (dropList == null)
             {
                 Logger.LogErrorFormat("no drop box found, dropbox={0}", 3001);
                 return;
@@ -249,11 +249,11 @@ namespace Code.Models
                 _itemFinalDropWeight.Clear();
             }
 
-            foreach (var itemId in itemIdList)
+            foreach (var dropItem in dropList)
             {
-                if (normalItemIdSet.Contains(itemId.GetDropItemId()))
+                if (normalItemIdSet.Contains(dropItem.GetDropItemId()))
                 {
-                    _itemFinalDropWeight.Add(itemId);
+                    _itemFinalDropWeight.Add(dropItem);
                 }
             }
 

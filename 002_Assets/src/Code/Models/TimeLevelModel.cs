@@ -142,7 +142,7 @@ namespace Code.Models
                 Logger.LogErrorFormat("no drop box found, dropbox={0}", 3001);
                 return;
             }
-            HashSet<int> tempSet = new HashSet<int>(normalItemList);
+            HashSet<int> normalItemIdSet = new HashSet<int>(normalItemList);
 
             if (_itemFinalDropWeight == null)
             {
@@ -154,7 +154,7 @@ namespace Code.Models
             }
             foreach (var item in list)
             {
-                if (tempSet.Contains(item.GetDropItemId()))
+                if (normalItemIdSet.Contains(item.GetDropItemId()))
                 {
                     _itemFinalDropWeight.Add(item);
                 }
@@ -212,10 +212,10 @@ namespace Code.Models
                 return;
             }
 
-            List<DropItemBase> temp = new List<DropItemBase>();
+            List<DropItemBase> dropList = new List<DropItemBase>();
             if (MyUtils.IsHappenPercent(_packProbPercent))
             {
-                TemplateDataManager.DropManager.RandomDropWeight(config.PackageDropBagId, 1, ref temp);
+                TemplateDataManager.DropManager.RandomDropWeight(config.PackageDropBagId, 1, ref dropList);
                 _packProbPercent = 0;
             }
             else
@@ -223,9 +223,9 @@ namespace Code.Models
                 _packProbPercent = Mathf.Clamp(_packProbPercent + 1, 0, config.MaxPackageProbabilityPercent);
             }
 
-            foreach (var s in temp)
+            foreach (var dropItem in dropList)
             {
-                _specialItemList.Add(s.GetDropItemId());
+                _specialItemList.Add(dropItem.GetDropItemId());
             }
 
             result.AddRange(_specialItemList);
@@ -293,10 +293,10 @@ namespace Code.Models
 
             ObscuredIntAttribute<PlayerAttribute> playerAttributes = GameController.Instance.ViewWrapper.MyGameModel.PlayerModel.PlayerSkillManager.SkillAttribute;
 
-            List<DropItemBase> temp = new List<DropItemBase>();
+            List<DropItemBase> dropList = new List<DropItemBase>();
             if (MyUtils.IsHappenPercent((int)(config.BombPercent * MyUtils.GetDecreasePercent(playerAttributes[PlayerAttribute.DecreaseBombProbabilityPercent]))))
             {
-                TemplateDataManager.DropManager.RandomDropWeight(config.BombDropBagId, UnityEngine.Random.Range(config.MinBombNum, config.MaxBombNum + 1), ref temp);
+                TemplateDataManager.DropManager.RandomDropWeight(config.BombDropBagId, UnityEngine.Random.Range(config.MinBombNum, config.MaxBombNum + 1), ref dropList);
             }
 
             bool special = false;
@@ -316,11 +316,11 @@ namespace Code.Models
                 _newProbPercent = Mathf.Clamp(_newProbPercent + 5, 0, config.NewItemPercent);
             }
 
-            bool isFirst = GameSettings.Instance.PlayerSaveData.MyRecordData.IsNewBie() &&
+            bool needGenNewbieBox = GameSettings.Instance.PlayerSaveData.MyRecordData.IsNewBie() &&
                 ((_levelCountFromStart >= 6 && _leftGunBoxCount >= 2) ||
                  (_levelCountFromStart >= 10 && _leftGunBoxCount >= 1));
 
-            if (isFirst || (_leftGunBoxCount > 0 && MyUtils.IsHappenPercent((int)(_gunBoxProbabilityPercent * MyUtils.GetIncreasePercent(playerAttributes[PlayerAttribute.SupplyPackageProbabilityPercent])))))
+            if (needGenNewbieBox || (_leftGunBoxCount > 0 && MyUtils.IsHappenPercent((int)(_gunBoxProbabilityPercent * MyUtils.GetIncreasePercent(playerAttributes[PlayerAttribute.SupplyPackageProbabilityPercent])))))
             {
                 Logger.LogFormat("drop gun box happen, prob={0}", _gunBoxProbabilityPercent);
                 _specialItemList.Add(GameConfig.Instance.TimeModeConfig.GunPackId);
@@ -338,7 +338,7 @@ namespace Code.Models
 
             if (MyUtils.IsHappenPercent((int)(_packProbPercent * MyUtils.GetIncreasePercent(playerAttributes[PlayerAttribute.SupplyPackageProbabilityPercent]))))
             {
-                TemplateDataManager.DropManager.RandomDropWeight(config.PackageDropBagId, 1, ref temp);
+                TemplateDataManager.DropManager.RandomDropWeight(config.PackageDropBagId, 1, ref dropList);
                 _packProbPercent = 0;
             }
             else
@@ -346,9 +346,9 @@ namespace Code.Models
                 _packProbPercent = Mathf.Clamp(_packProbPercent + 10, 0, config.MaxPackageProbabilityPercent);
             }
 
-            foreach (var s in temp)
+            foreach (var dropItem in dropList)
             {
-                _specialItemList.Add(s.GetDropItemId());
+                _specialItemList.Add(dropItem.GetDropItemId());
             }
 
             result.AddRange(_specialItemList);

@@ -109,10 +109,10 @@ namespace Assets.Code.Models
             
             if (FeverModel != null)
             {
-                IntAttribute<PlayerAttribute> feaverModel = FeverModel.GetPlayerAttribute();
-                if(feaverModel != null)
+                IntAttribute<PlayerAttribute> feverAttribute = FeverModel.GetPlayerAttribute();
+                if(feverAttribute != null)
                 {
-                    _totalAttribute.Add(feaverModel);
+                    _totalAttribute.Add(feverAttribute);
                 }
             }
             
@@ -289,10 +289,10 @@ namespace Assets.Code.Models
             int total = result;
             
             //gun bonus only apply to current gun, skill and magic box bonus
-            var per = GameController.Instance.ViewWrapper.CurrentGun;
+            var currentGun = GameController.Instance.ViewWrapper.CurrentGun;
             
             int bonusPercent = 0;
-            bonusPercent += per.SkillManager.ExtraScorePercent;
+            bonusPercent += currentGun.SkillManager.ExtraScorePercent;
 
             bonusPercent += PlayerSkillManager.SpecialSkillManager.ExtraScorePercent;
             

@@ -48,7 +48,7 @@ namespace Assets.Code.Settings
 				_tempNumDictionary[itemId] = num;
 			}
 
-		    if (itemId == 1)
+		    if (itemId == (int)ItemId.Gold)
 		    {
                 //银币变动统计
 				Umeng.GA.Bonus(num, ItemSource.GetBonusSource(source));
@@ -96,7 +96,7 @@ namespace Assets.Code.Settings
 			}
 
 			Logger.LogFormat("[Inventory]spend, id={0}, num={1}, result={2}", itemId, num, result);
-		    if (result && itemId == 1)
+		    if (result && itemId == (int)ItemId.Gold)
 		    {
                 //银币变动统计
 		        Umeng.GA.Buy(source, 1, num);

@@ -68,9 +68,9 @@ namespace Assets.Code.Settings
 
         public bool CheckContainNew()
         {
-            foreach (bool key in AchievementData.Values)
+            foreach (bool isNew in AchievementData.Values)
             {
-                if (key)
+                if (isNew)
                 {
                     return true;
                 }

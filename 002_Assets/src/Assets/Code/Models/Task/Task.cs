@@ -131,7 +131,7 @@ namespace Assets.Code.Models.Task
 
             foreach (var itemNum in TemplateData.Prize)
             {
-                if (itemNum.ItemId == 1)
+                if (itemNum.ItemId == (int)ItemId.Gold)
                 {
                     var pos = Camera.main.WorldToScreenPoint(sourceObject.transform.position);
                     CoinController.AddObject(pos, CoinController.Type.Gold, itemNum.Num, ItemSource.GetTaskTypeSource(TemplateData.Type), true);

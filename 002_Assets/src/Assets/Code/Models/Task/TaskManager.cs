@@ -107,7 +107,7 @@ namespace Assets.Code.Models.Task
             bool result = false;
 
             // take drop item
-            if (taskInfo.ConditionType == 201)
+            if (taskInfo.ConditionType == (int)TaskConditionType.DailyDestroyItemCountTask)
             {
                 // take drop item
                 var collectItems = GameSettings.Instance.PlayerSaveData.ItemCollectionData.CollectionDatas;
@@ -129,20 +129,20 @@ namespace Assets.Code.Models.Task
                 PlayLevelType playLevelType = (PlayLevelType) (items[0].ItemId - 1);
                 if (playLevelType == PlayLevelType.TimeLevel)
                 {
-                    ObscuredInt actualNum = GameSettings.Instance.MaxArcadeUnlockScore;
-                    int checkNum = GameSettings.Instance.PlayerSaveData.MyRecordData.ClassicAccumulateScore;
+                    ObscuredInt unlockScore = GameSettings.Instance.MaxArcadeUnlockScore;
+                    int accumulateScore = GameSettings.Instance.PlayerSaveData.MyRecordData.ClassicAccumulateScore;
 
-                    if (actualNum <= checkNum)
+                    if (unlockScore <= accumulateScore)
                     {
                         result = true;
                     }
                 }
                 else if (playLevelType == PlayLevelType.SkeetLevel)
                 {
-                    ObscuredInt actualNum = GameSettings.Instance.MaxSkeetUnlockScore;
-                    int checkNum = GameSettings.Instance.PlayerSaveData.MyRecordData.ClassicAccumulateScore;
+                    ObscuredInt unlockScore = GameSettings.Instance.MaxSkeetUnlockScore;
+                    int accumulateScore = GameSettings.Instance.PlayerSaveData.MyRecordData.ClassicAccumulateScore;
 
-                    if (actualNum <= checkNum)
+                    if (unlockScore <= accumulateScore)
                     {
                         result = true;
                     }
@@ -266,16 +266,16 @@ namespace Assets.Code.Models.Task
             {
                 var taskDict = _taskDictionary;
                 _taskDictionary = new Dictionary<int, Task>();
-                foreach (var key in taskDict)
+                foreach (var kv in taskDict)
                 {
-                    Logger.LogFormat("read task from data, id={0}", key.Key);
-                    var taskInfo = TemplateDataManager.TaskInfoTemplateManager.GetByTaskId(key.Key);
+                    Logger.LogFormat("read task from data, id={0}", kv.Key);
+                    var taskInfo = TemplateDataManager.TaskInfoTemplateManager.GetByTaskId(kv.Key);
                     if (taskInfo == null)
                     {
                         continue;
                     }
                     var task = AddTask(taskInfo, true);
-                    task.Copy(key.Value);
+                    task.Copy(kv.Value);
                 }
             }
 
