@@ -637,10 +637,6 @@ public class GameViewController : ProgressItemBase
 
     public void GameReborn()
     {
-        var hitCount = MyGameModel.PlayerModel.HitCount;
-        var score = MyGameModel.PlayerModel.Score;
-        var earnedCoin = MyGameModel.PlayerModel.EarnedCoin;
-
         GameRestart(true);
 
         MyGameModel.PlayerModel.AddScore(0);
@@ -672,13 +668,13 @@ public class GameViewController : ProgressItemBase
 
         if (count >= 2)
         {
-            GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs() {Arg0 = 2});
+            GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs() {Arg0 = (int)Assets.Code.Models.Task.SpecialTaskConditionType.Combo2});
             GlobalNofitier.Instance.Send(GlobalEvent.DailyComboEvent, new GlobalEventArgs() {Arg0 = (int)GameController.Instance.LevelType});
         }
 
         if (count >= 5)
         {
-            GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs() {Arg0 = 3});
+            GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs() {Arg0 = (int)Assets.Code.Models.Task.SpecialTaskConditionType.Combo5});
             var args = new GlobalEventArgs();
             args.Arg0 = (int)GameController.Instance.LevelType;
             GlobalNofitier.Instance.Send(GlobalEvent.DailyArcadeCombo5Event, args);
@@ -742,8 +738,8 @@ public class GameViewController : ProgressItemBase
     public void OnGenerateCoin(Vector3 worldPos, int count, bool isScreenPos = false)
     {
         var gameModel = GameController.Instance.MyGameViewer.MyGameModel;
-        var playerCurrencyData = gameModel.PlayerModel;
-        playerCurrencyData.EarnedCoin += count;
+        var playerModel = gameModel.PlayerModel;
+        playerModel.EarnedCoin += count;
         var coinPos = worldPos;
         if (!isScreenPos)
         {

@@ -28,7 +28,7 @@ public class GameViewWrapper : MonoBehaviour
     public List<GunController > GunList = new List<GunController>(); 
     public GameModel MyGameModel = new GameModel();
 
-    private int _currentGunIdx = -1;
+    private int _currentGunId = -1;
     private GunController _currentGun;
     public GunController CurrentGun
     {
@@ -140,11 +140,11 @@ public class GameViewWrapper : MonoBehaviour
 
     public void SwitchGunUpdate(int id)
     {
-        _currentGunIdx = id;
+        _currentGunId = id;
 
         for (int i = 0; i < GunList.Count; i++)
         {
-            if (GunList[i].ItemId == _currentGunIdx)
+            if (GunList[i].ItemId == _currentGunId)
             {
                 _currentGun = GunList[i];
                 _currentGun.gameObject.SetActive(true);
@@ -154,7 +154,6 @@ public class GameViewWrapper : MonoBehaviour
             {
                 GunList[i].EndFire();
                 GunList[i].gameObject.SetActive(false);
-                var itemInfo = TemplateDataManager.ItemTemplateManager.Get(GunList[i].ItemId);
 
             }
         }

@@ -54,8 +54,7 @@ public class HpPanelController : ProgressItemBase
     public void OnHpChanged(int currentHp, int maxHp)
     {
         int index = 0;
-        var num = currentHp;
-        for (index = 0; index < num && HeartList.Count >= num; index++)
+        for (index = 0; index < currentHp && HeartList.Count >= currentHp; index++)
         {
             HeartList[index].sprite = _fullHeart.sprite;
         }

@@ -5,6 +5,6 @@ public class LogoHitButtonController : HitButtonController
     public override void HandleHitEvent()
     {
         HitButtonController.SetCanHit(true);
-        GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs { Arg0 = 1 });
+        GlobalNofitier.Instance.Send(GlobalEvent.SpecialAchieveEvent, new GlobalEventArgs { Arg0 = (int)Assets.Code.Models.Task.SpecialTaskConditionType.HitLogo });
     }
 }

@@ -30,7 +30,7 @@ public class SnipperAimViewController : MonoBehaviour
 
     private float _screenFactor = 1f;
 
-    private Vector3 _aimOffsetY = new Vector3(0, 150);
+    private Vector3 _aimOffsetY = BaseAimOffsetY;
 
     public bool IsSnipper = true;
     private Vector3 _targetAimOffset;
@@ -112,8 +112,7 @@ public class SnipperAimViewController : MonoBehaviour
 
             var r3 = Camera.main.ScreenPointToRay(new Vector3(Screen.width,Screen.height)-(mousePos + _aimOffsetY));
             Debug.DrawRay(r3.origin, r3.direction * 200, Color.black);
-            var xx = r3.direction;
-            Camera.main.transform.LookAt(gunPositon +xx);
+            Camera.main.transform.LookAt(gunPositon + r3.direction);
             Debug.DrawRay(Camera.main.transform.position, Camera.main.transform.forward * 100, Color.blue);
             r2 = Camera.main.ScreenPointToRay(mousePos + _aimOffsetY);
             Debug.DrawRay(r2.origin, r2.direction * 150, Color.green);

@@ -64,10 +64,10 @@ public class SunController : MonoBehaviour
         Vector2 mySrcPoint = transform.position;
         float signChange = MyUtils.SignAngleBetweenVector2(_axisXDirection, mySrcPoint);
 
-        float dEelativeY = signChange * Mathf.Deg2Rad;
+        float signedAngleRad = signChange * Mathf.Deg2Rad;
         float changeAngle = (signChange > 0) ? signChange : (signChange + 360);
 
-        float dayCurve = (1 + Mathf.Sin(2 * dEelativeY - Mathf.PI / 2f)) / 2f;
+        float dayCurve = (1 + Mathf.Sin(2 * signedAngleRad - Mathf.PI / 2f)) / 2f;
         float intensity = Mathf.Lerp(MinIntensity, MaxIntensity, dayCurve);
         if (transform.position.y >= DownPointY)
         {

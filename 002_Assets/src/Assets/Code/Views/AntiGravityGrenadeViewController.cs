@@ -33,7 +33,7 @@ namespace Assets.Code.Views
             o.transform.localScale = Vector3.one;
             o.transform.position = transform.position;
 
-            var num = Random.Range(MinHoleNum, MaxHoleNum + 1);
+            var holeNum = Random.Range(MinHoleNum, MaxHoleNum + 1);
 
             var yMin = ItemGenerator.Instance.GroundHeight;
             //幸运礼包和聚能陀螺不应该出现在桌面一上  
@@ -41,7 +41,7 @@ namespace Assets.Code.Views
             var xMin = ItemGenerator.Instance.LeftHalfYGeneratePoint.x;
             var xMax = ItemGenerator.Instance.RightHalfYGeneratePoint.x;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < holeNum; i++)
             {
                 var cy = Mathf.Lerp(yMin, yMax, Random.Range(MinScreenHeightPercent, MaxScreenHeightPercent));
 

@@ -274,11 +274,11 @@ namespace Assets.Code.Views.BattleMode3
                     var prizeItem = _awardList[i];
                     switch (prizeItem.ItemId)
                     {
-                        case 5:
+                        case (int)ItemId.Score:
                             GameController.Instance.MyGameViewer.MyGameModel.PlayerModel.AddScore(prizeItem.Num);
                             break;
-                        case 1:
-                            OnGenerateCoin(new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2)), prizeItem.Num, true);
+                        case (int)ItemId.Gold:
+                            OnGenerateCoin(new Vector3(Screen.width / 2, Screen.height / 2), prizeItem.Num, true);
                             break;
                     }
                 }
@@ -294,7 +294,7 @@ namespace Assets.Code.Views.BattleMode3
                 var model = GameController.Instance.ViewWrapper.MyGameModel.PlayerModel;
                 if (model.HasSkillPack)
                 {
-                    WindowManager.Instance.OpenWindow("SkillSelectUI", null, null, new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2)), LoadSceneMode.Additive);
+                    WindowManager.Instance.OpenWindow("SkillSelectUI", null, null, new Vector3(Screen.width / 2, Screen.height / 2), LoadSceneMode.Additive);
                     model.HasSkillPack = false;
                     GlobalNofitier.Instance.Send(GlobalEvent.GameSkillPackEvent, new GlobalEventArgs
                     {

@@ -28,22 +28,22 @@ namespace Assets.Code.Views.PlayerSkill
             Logger.Level = Logger.LogLevel.Debug;
             var toggles = IconToggleGroup.ActiveToggles().ToArray();
             Logger.LogFormat("all active toggle count: {0}", toggles.Length);
-            var id = -1;
+            var index = -1;
             foreach (var toggle in toggles)
             {
                 Logger.LogFormat("current active toggle name:{0}", toggle.name);
-                id = System.Convert.ToInt32(toggle.name);
+                index = System.Convert.ToInt32(toggle.name);
                 break;
             }
             WindowManager.Instance.CloseWindow("SkillSelectUI");
             var resumeCountDownIns = Instantiate(ResumeCountDownPrefab);
             
-            if (id != -1)
+            if (index != -1)
             {
                 // 添加
                 PlayerSkillManager playerSkillManager =
                     GameController.Instance.ViewWrapper.MyGameModel.PlayerModel.PlayerSkillManager;
-                playerSkillManager.AddPlayerSkill(_skillIdList[id]);
+                playerSkillManager.AddPlayerSkill(_skillIdList[index]);
             }
         }
 
@@ -110,12 +110,12 @@ namespace Assets.Code.Views.PlayerSkill
             SkillTemplateBaseData selectedSkillData = null;
             foreach (var toggle in IconToggleGroup.ActiveToggles())
             {
-                int id = System.Convert.ToInt32(toggle.name);
-                if (id >= _skillTemplateDataList.Count)
+                int index = System.Convert.ToInt32(toggle.name);
+                if (index >= _skillTemplateDataList.Count)
                 {
                      break;
                 }
-                selectedSkillData = _skillTemplateDataList[id];
+                selectedSkillData = _skillTemplateDataList[index];
                 DescriptionText.text = selectedSkillData.GetDescription();
                 break;
             }
