@@ -208,7 +208,7 @@ public class AchievementItemController : MonoBehaviour
 
                         var achieveTemplate = Code.TemplateData.TemplateDataManager.MyAchievementTemplateManager.Get(Context.AchievementId);
 
-                        if (achieveTemplate.Prize[0].ItemId == 1)
+                        if (achieveTemplate.Prize[0].ItemId == (int)Code.Settings.PlayerData.ItemId.Gold)
                         {
                             CoinController.AddObject(new Vector3(Screen.width / 2, Screen.height / 2), CoinController.Type.Gold, achieveTemplate.Prize[0].Num, "achieve_reward", true);
                         }

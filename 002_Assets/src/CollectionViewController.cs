@@ -57,7 +57,7 @@ public class CollectionViewController : MonoBehaviour {
                 .HittedItem)
                     .ToList();
         list.Sort((a, b) => { return a.Position - b.Position; });
-        totalCount = list.Count; ;
+        totalCount = list.Count;
         var group =  CollectionParent.GetComponent<ToggleGroup>();
         foreach (var item in list)
         {

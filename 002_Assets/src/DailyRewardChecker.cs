@@ -6,15 +6,15 @@ public class DailyRewardChecker : MonoBehaviour
 {
     void Awake()
     {
-        GameSettings.Instance.PlayerSaveData.LoginGiftData.OnDataChangeEvent += OnDateChanged;
-        OnDateChanged(null);
+        GameSettings.Instance.PlayerSaveData.LoginGiftData.OnDataChangeEvent += OnDataChanged;
+        OnDataChanged(null);
     }
 
     void OnDestroy()
     {
-        GameSettings.Instance.PlayerSaveData.LoginGiftData.OnDataChangeEvent -= OnDateChanged;
+        GameSettings.Instance.PlayerSaveData.LoginGiftData.OnDataChangeEvent -= OnDataChanged;
     }
-    private void OnDateChanged(PlayerData.IDataSave obj)
+    private void OnDataChanged(PlayerData.IDataSave obj)
     {
         if (GameSettings.Instance.PlayerSaveData.LoginGiftData.NextId == -1)
         {

@@ -4,6 +4,7 @@ using System;
 using Assets.Code.Utils;
 using Assets.Code.Views;
 using Code.Settings;
+using Code.Settings.PlayerData;
 using Code.TemplateData;
 
 public class DaysRewardController : MonoBehaviour
@@ -91,7 +92,7 @@ public class DaysRewardController : MonoBehaviour
                 Title = data.Title,
                 DayId = dayId++,
                 ItemId = data.Prize[0].ItemId,
-                ItemNum = (int)data.Prize[0].Num,
+                ItemNum = data.Prize[0].Num,
                 State = state,
                 IconPath = itemData.Icon
             };
@@ -105,10 +106,10 @@ public class DaysRewardController : MonoBehaviour
 		var loginGiftData = GameSettings.Instance.PlayerSaveData.LoginGiftData;
 		if (loginGiftData.CanReceiveToday(System.DateTime.Now))
 		{
-			if (_currentData.Prize [0].ItemId == 1) { // gold
-				CoinController.AddObject (new Vector3 (Screen.width / 2, Screen.height / 2), CoinController.Type.Gold, (int)_currentData.Prize [0].Num, "login_gift", true);
+			if (_currentData.Prize [0].ItemId == (int)ItemId.Gold) { // gold
+				CoinController.AddObject (new Vector3 (Screen.width / 2, Screen.height / 2), CoinController.Type.Gold, _currentData.Prize [0].Num, "login_gift", true);
 			} else {
-				GameSettings.Instance.PlayerSaveData.Inventory.Add ((int)_currentData.Prize [0].ItemId, (int)_currentData.Prize [0].Num, "login_gift");
+				GameSettings.Instance.PlayerSaveData.Inventory.Add (_currentData.Prize [0].ItemId, _currentData.Prize [0].Num, "login_gift");
 			}           
             loginGiftData.ReceiveToday(System.DateTime.Now);
 		}

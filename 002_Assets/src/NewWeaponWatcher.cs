@@ -21,7 +21,6 @@ public class NewWeaponWatcher : MonoBehaviour
 
     private void OnNewWeaponChanged(Assets.Code.Models.HintManager manager)
     {
-        var num = manager.NewWeaponList.Count;
-        HintObject.SetActive(num > 0);
+        HintObject.SetActive(manager.NewWeaponList.Count > 0);
     }
 }

@@ -96,8 +96,8 @@ public class SceneMapController : MonoBehaviour
             {
                 case UnlockType.UnlockByGold:
                     NumberController.UpdateBy((int)context.ProductData.UnlockConditionValue);
-                    var other = GameSettings.Instance.PlayerSaveData.Inventory.GetNum(ItemId.Gold);
-                    if (other < (int)context.ProductData.UnlockConditionValue)
+                    var goldNum = GameSettings.Instance.PlayerSaveData.Inventory.GetNum(ItemId.Gold);
+                    if (goldNum < (int)context.ProductData.UnlockConditionValue)
                     {
                         NumberController.Number.color = Color.grey;
                     }
@@ -129,17 +129,17 @@ public class SceneMapController : MonoBehaviour
 
     private void Load()
     {
-        var sceneList = TemplateDataManager.ProductTemplateDataManager.GetByType(5);
+        var sceneList = TemplateDataManager.ProductTemplateDataManager.GetByType((int)ItemType.SceneMap);
         foreach (var data in sceneList)
         {
-            var temp = Instantiate(ItemPrefab);
-            temp.transform.SetParent(Parent);
-            temp.transform.localScale=Vector3.one;
-            var temp2 = Instantiate(SelectPrefab);
-            temp2.transform.SetParent(SelectParent);
-            temp2.transform.localScale = Vector3.one;
-            var toggle = temp2.GetComponent<Toggle>();
-            var controller= temp.GetComponent<SceneMapItemController>();
+            var itemObj = Instantiate(ItemPrefab);
+            itemObj.transform.SetParent(Parent);
+            itemObj.transform.localScale=Vector3.one;
+            var selectObj = Instantiate(SelectPrefab);
+            selectObj.transform.SetParent(SelectParent);
+            selectObj.transform.localScale = Vector3.one;
+            var toggle = selectObj.GetComponent<Toggle>();
+            var controller= itemObj.GetComponent<SceneMapItemController>();
             toggle.onValueChanged.AddListener(arg0 => { controller.OnSelected(arg0); });
             controller.OnSelect = OnItemSelected;
             var item = TemplateDataManager.ItemTemplateManager.Get(data.ItemId);

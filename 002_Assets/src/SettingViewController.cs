@@ -145,7 +145,7 @@ public class SettingViewController : MonoBehaviour
                         {
                            var item = TemplateDataManager.ItemTemplateManager.Get(simple.ItemId);
                            var directSendFlag = true;
-                            if (simple.ItemId==1)
+                            if (simple.ItemId == (int)ItemId.Gold)
                             {
                                 CoinController.AddObject(new Vector3(Screen.width/2,Screen.height/2), CoinController.Type.Gold,
                                        simple.Num,"redeem_code",true);

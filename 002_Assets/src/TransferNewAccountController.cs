@@ -104,8 +104,7 @@ public class TransferNewAccountController : MonoBehaviour
 
 		public string GenerateMd5()
 		{
-			var sumMd5 = MyUtils.Md5Sum(content + version + device_info + user_info);
-			return sumMd5;
+			return MyUtils.Md5Sum(content + version + device_info + user_info);
 		}
 	}
 }

@@ -286,8 +286,8 @@ public class WeaponViewController : MonoBehaviour
 
                     modelPath = entity.Model;
 
-                    gunIndex = gunAllIndex;
-                    gunAllIndex++;
+                    gunIndex = grenadeIndex;
+                    grenadeIndex++;
 
                 }
                 else
@@ -307,8 +307,8 @@ public class WeaponViewController : MonoBehaviour
 
                     modelPath = gData.ItemModel;
 
-                    gunIndex = grenadeIndex;
-                    grenadeIndex ++;
+                    gunIndex = gunAllIndex;
+                    gunAllIndex ++;
                     if (gData.SpecialSkillId > 0)
                     {
                         specialSkill = LanguageManager.Instance.GetTextValue("SpecialSkill" + gData.SpecialSkillId + "_Description");
@@ -365,22 +365,20 @@ public class WeaponViewController : MonoBehaviour
 
             }
 
-            double base345 = 1.28;
+            double maxNormalizedX = 1.28;
 
             GunStatistics stats = TemplateDataManager.GunDataManager.GunStatistics;
 
-            MaxReloadTime = (float)stats.ReloadTimeStatis.GetByNormalizedX(base345);
-            MaxAtk = (float)stats.AtkStatis.GetByNormalizedX((float)0.1);
-            MaxSpd = (float)stats.SpdStatis.GetByNormalizedX(base345);
-            MaxStable = (float)stats.StableStatis.GetByNormalizedX(base345); ;
+            MaxReloadTime = (float)stats.ReloadTimeStatis.GetByNormalizedX(maxNormalizedX);
+            MaxAtk = (float)stats.AtkStatis.GetByNormalizedX(0.1f);
+            MaxSpd = (float)stats.SpdStatis.GetByNormalizedX(maxNormalizedX);
+            MaxStable = (float)stats.StableStatis.GetByNormalizedX(maxNormalizedX);
 
         }
     }
 
     private void OnEquipUpdate(int itemId)
     {
-        
-        EquipmentData data = GameSettings.Instance.PlayerSaveData.EquipmentData;
 
         //如果是主武器   则需要删除 副武器的 这个装备。
         if (_currentSlot.SlotId < 3)
@@ -449,15 +447,13 @@ public class WeaponViewController : MonoBehaviour
         go.transform.localRotation = prefab.transform.localRotation;
         go.transform.localScale = prefab.transform.localScale;
 
-        Vector3 pos = Vector3.zero;
-
         GunItemViewModeController viewController = go.transform.GetComponentInChildren<GunItemViewModeController>();
         if (viewController != null)
         {
             viewController.ShowSubItem("WeaponUI");
         }
 
-        go.transform.localPosition = Vector3.zero + pos;
+        go.transform.localPosition = Vector3.zero;
         go.transform.localRotation = Quaternion.identity;
         go.layer = LayerMask.NameToLayer("WeaponUI");
 
@@ -520,18 +516,18 @@ public class WeaponViewController : MonoBehaviour
 
             GrenadeTemplateData gData =  TemplateDataManager.GrenadeDataManager.Get(context.ItemId);
 
-            float Parma1 = 1;
-            float Parma2 = 1;
+            float attackDivisor = 1;
+            float speedDivisor = 1;
 
             if (gData.FunctionId == GrenadeFunctionType.IceBomb)
             {//绝对
-                Parma1 = 1000;
-                Parma2 = 1000;
+                attackDivisor = 1000;
+                speedDivisor = 1000;
             }
 
             string key = string.Format("GrenadeDes{0}",(int)gData.FunctionId);
 
-            Description.text   =  string.Format( LanguageManager.Instance.GetTextValue(key), context.Attack / Parma1, context.Speed / Parma2 );
+            Description.text   =  string.Format( LanguageManager.Instance.GetTextValue(key), context.Attack / attackDivisor, context.Speed / speedDivisor );
         }
 
 

@@ -131,11 +131,11 @@ public class WindowManager : MonoBehaviour {
     }
 
     public void CloseAllWindow() {
-        var fornots = _windows.GetRange(0, _windows.Count);
-        for(var i=0;i<fornots.Count;++i) {
-            CloseWindow(fornots[i]);
+        var windowsCopy = _windows.GetRange(0, _windows.Count);
+        for(var i=0;i<windowsCopy.Count;++i) {
+            CloseWindow(windowsCopy[i]);
         }
-        fornots.Clear();
+        windowsCopy.Clear();
 
     }
     

@@ -86,7 +86,7 @@ namespace Assets.Code.Views
                 suitObj.transform.localRotation = Quaternion.identity;
             }
 
-            NumberController.UpdateBy((int)ShareGainCoinCount, 1);
+            NumberController.UpdateBy((int)ShareGainCoinCount, (int)PlayerData.ItemId.Gold);
 
             WindowManager.Instance.CloseWindow("7DaysReward");
         }

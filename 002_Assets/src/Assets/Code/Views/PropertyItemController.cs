@@ -42,7 +42,7 @@ namespace Assets.Code.Views
             else
             {
                 var template = TemplateDataManager.AttributeLevelDataManager.Get(context.Attr, context.Level);
-                NumberController.UpdateBy(template.Cost,1);
+                NumberController.UpdateBy(template.Cost, (int)ItemId.Gold);
             }
             Icon.sprite = Resources.Load<Image>("Prefabs/UIPrefabs/Property/" + context.Attr).sprite;
 

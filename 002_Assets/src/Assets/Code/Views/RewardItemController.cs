@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using SmartLocalization;
 using Code.TemplateData;
+using Code.Settings.PlayerData;
 
 namespace Assets.Code.Views
 {
@@ -117,7 +118,7 @@ namespace Assets.Code.Views
             if(template.Type==ItemType.Money)
             {
                 NumberText.text = context.ItemNum.ToString();
-                if (context.ItemId == 1) //符合金币类型
+                if (context.ItemId == (int)ItemId.Gold) //符合金币类型
                 {
                     if (context.ItemNum < 1000)
                     {

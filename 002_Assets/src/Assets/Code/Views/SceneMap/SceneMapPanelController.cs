@@ -26,12 +26,12 @@ namespace Assets.Code.Views.SceneMap
                 foreach (var id in gunlist)
                 {
                     var itemdata = TemplateDataManager.ItemTemplateManager.Get(id);
-                    var sprite = Resources.Load<Image>("Prefabs/UIPrefabs/Common/" + itemdata.Icon);
+                    var iconImage = Resources.Load<Image>("Prefabs/UIPrefabs/Common/" + itemdata.Icon);
                     var icon = Instantiate(ButtonPrefab);
                     icon.transform.SetParent(IconParent);
                     icon.transform.localScale = Vector3.one;
                     icon.transform.localPosition = Vector3.zero;
-                    icon.GetComponent<Image>().sprite = sprite.sprite;
+                    icon.GetComponent<Image>().sprite = iconImage.sprite;
                     icon.GetComponent<Button>().onClick.AddListener(() =>
                     {
                         WindowManager.Instance.OpenWindow("Weapon", null, null,

@@ -288,8 +288,8 @@ public class WeaponItemController : MonoBehaviour {
                     case UnlockType.UnlockByPiece:
                         NumberController.Number.fontSize = 26;
                         NumberController.UpdateBy((int)itemConfig.UnlockConditionValue2, weaponCxt.UnlockValue2);
-                        var num = GameSettings.Instance.PlayerSaveData.Inventory.GetNum(weaponCxt.UnlockValue2);
-                        if (num >= (int)itemConfig.UnlockConditionValue2) {
+                        var pieceNum = GameSettings.Instance.PlayerSaveData.Inventory.GetNum(weaponCxt.UnlockValue2);
+                        if (pieceNum >= (int)itemConfig.UnlockConditionValue2) {
                             isAccessible = false;
                         }
                         break;

@@ -17,9 +17,9 @@ namespace Assets.Code.Views.WeaponShare
             }
             else
             {
-                var ALLRenderers = GetComponentsInChildren<Renderer>();
+                var allRenderers = GetComponentsInChildren<Renderer>();
                 MyRenderers.Clear();
-                MyRenderers.AddRange(ALLRenderers);
+                MyRenderers.AddRange(allRenderers);
                 base.SetTexture(type);
             }
 
